@@ -1,0 +1,137 @@
+using System;
+using Process = System.Diagnostics.Process;
+using ProcessStartInfo = System.Diagnostics.ProcessStartInfo;
+using Stopwatch = System.Diagnostics.Stopwatch;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+// One game on the host's scene with its own save folder, on the test's clock, against the stand-in server.
+// A test fails when anything logged an error while it ran.
+public class Play : IDisposable
+{
+	public const string Canvas = "MainManager/Canvas/";
+	static Process server;
+	static readonly int port = FreePort();
+	public readonly string save = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
+
+	static Play() { Environment.SetEnvironmentVariable("http_proxy", "http://127.0.0.1:" + port); }
+
+	static int FreePort()
+	{
+		var l = new TcpListener(IPAddress.Loopback, 0);
+		l.Start();
+		int p = ((IPEndPoint)l.LocalEndpoint).Port;
+		l.Stop();
+		return p;
+	}
+
+	public static void StartServer()
+	{
+		if (server != null) return;
+		string root = AppContext.BaseDirectory;
+		while (!Directory.Exists(Path.Combine(root, "stubs"))) root = Path.GetDirectoryName(root);
+		server = Process.Start(new ProcessStartInfo("dotnet", $"{root}/stubs/GameServer/bin/Debug/net10.0/GameServer.dll --urls http://127.0.0.1:{port} {Path.GetTempPath()}game-test-server-{port}")
+			{ RedirectStandardOutput = true, RedirectStandardError = true });
+		AppDomain.CurrentDomain.ProcessExit += (s, e) => StopServer();
+		for (int i = 0; i < 200; i++)
+		{
+			try { new TcpClient("127.0.0.1", port).Dispose(); return; } catch (SocketException) { Thread.Sleep(50); }
+		}
+	}
+
+	public static void StopServer()
+	{
+		server?.Kill();
+		server?.WaitForExit();
+		server = null;
+	}
+
+	public Play(bool withServer = true, int seed = 1)
+	{
+		if (withServer) StartServer();
+		Environment.SetEnvironmentVariable("GAME_SAVE_DIR", save);
+		UnityEngine.Random.InitState(seed);
+		Restart();
+	}
+
+	// A new start of the app on the same save folder.
+	public void Restart()
+	{
+		FrameLoop.Reset();
+		Debug.errorCount = 0;
+		Scene.Build();
+		Step();
+	}
+
+	public void Dispose()
+	{
+		FrameLoop.Reset();
+		Assert.Equal(0, Debug.errorCount);
+	}
+
+	public void Step(int frames = 1, float dt = 1 / 30f) { for (int i = 0; i < frames; i++) FrameLoop.Step(dt); }
+
+	public void Wait(float seconds) { Step((int)Math.Ceiling(seconds * 30)); }
+
+	// Frames on real time until the condition holds, for answers from the server.
+	public void Until(Func<bool> condition, double seconds = 15)
+	{
+		var clock = Stopwatch.StartNew();
+		while (!condition())
+		{
+			Assert.True(clock.Elapsed.TotalSeconds < seconds, "timed out");
+			Thread.Sleep(5);
+			Step();
+		}
+	}
+
+	public GameObject Find(string path) { return CommandScreen.Resolve(path.StartsWith("MainManager") || path.Contains("(Clone)") ? path : Canvas + path); }
+
+	public bool Shown(string path) { var go = Find(path); return go != null && go.activeInHierarchy; }
+
+	public string Text(string path) { return Find(path).GetComponent<Text>().text; }
+
+	public void Tap(string path)
+	{
+		var go = Find(path);
+		Assert.True(go != null, "no object " + path);
+		Assert.Null(CommandScreen.Tap(CommandScreen.PathOf(go.transform)));
+		Step();
+	}
+
+	public void Type(string path, string text) { Assert.Null(CommandScreen.Type(Canvas + path, text)); Step(); }
+
+	// The message panel's text, then its button.
+	public string Message(string button = "ok")
+	{
+		string text = Text("msgPanel/txt");
+		Tap("msgPanel/" + button);
+		return text;
+	}
+
+	public static GameData Data { get { return GameData.Instance; } }
+
+	// The title, the opening story and the name form, up to the map with the news closed.
+	public void NewPlayer(string name = "テスト")
+	{
+		Wait(3);
+		Tap("StartPanel/first_p");
+		Tap("StartPanel/touch_to_");
+		for (int i = 0; i < 8; i++) Tap("OPED(Clone)");
+		Type("StartPanel/new_panel_/input", name);
+		Tap("StartPanel/new_panel_/OK");
+		Until(() => Shown("MapPanel") && Shown("newsPanel/newsObject"));
+		Tap("newsPanel/newsObject/close");
+		Until(() => Shown("newsPanel/presentObject"));
+		Tap("newsPanel/presentObject/close");
+		Wait(3);
+	}
+}
