@@ -1,6 +1,4 @@
-// Stand-in for the Android and iOS store plug-in (events of UnionAssets.FLE): the Android store answers on a
-// later frame, as the plug-in's events come back from Java; it holds three products and answers every
-// purchase unpaid. The iOS side is only what ShopController names.
+// Stand-in for the Android and iOS store plug-in (UnionAssets.FLE events): the Android store answers on a later frame, as its events come back from Java, and every purchase unpaid.
 using System;
 using System.Collections.Generic;
 using UnionAssets.FLE;

@@ -1,5 +1,4 @@
-// Stand-in for the SpriteStudio 5 player: plays the animations the scene gives it (a length in frames and
-// numeric user-data keys) at 60 frames a second, and calls the game's user-data and play-end callbacks.
+// Stand-in for the SpriteStudio 5 player: plays the animations the scene gives it at 60 frames a second and calls the game's user-data and play-end callbacks.
 using System.Collections.Generic;
 using UnityEngine;
 

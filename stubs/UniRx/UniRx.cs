@@ -1,5 +1,4 @@
-// Stand-in for UniRx: ObservableWWW and the operators Client uses, handing on to System.Reactive.
-// Every callback reaches the subscriber on the frame-loop thread, as in Unity.
+// Stand-in for UniRx: ObservableWWW and the operators Client uses, handing on to System.Reactive; every callback reaches the subscriber on the frame-loop thread.
 using System;
 using System.Net.Http;
 using System.Net.Http.Headers;

@@ -55,11 +55,12 @@ namespace UnityEngine
 			switch (c)
 			{
 				case Text t: return t.text == "" ? null : "\"" + t.text.Replace("\n", "\\n") + "\"";
-				case Image i: return "image " + (i.sprite != null ? i.sprite.name : "-") + (i.color.r == 1 && i.color.g == 1 && i.color.b == 1 && i.color.a == 1 ? "" : " " + i.color);
+				case Image i: return "image " + (i.sprite != null ? i.sprite.path ?? i.sprite.name : "-") + (i.color.r == 1 && i.color.g == 1 && i.color.b == 1 && i.color.a == 1 ? "" : " " + i.color);
 				case Slider s: return "slider " + s.value + "/" + s.maxValue;
 				case InputField f: return "input \"" + f.text + "\"";
 				case Button b: return b.enabled ? null : "button off";
 				case AudioSource a: return a.isPlaying ? "playing " + a.clip.name : null;
+				case Script_SpriteStudio_PartsRoot s: return s.hidden ? null : "animation " + s.AnimationNo + " x" + s.RateTimeAnimation;
 			}
 			return null;
 		}

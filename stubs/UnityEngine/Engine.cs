@@ -139,7 +139,7 @@ namespace UnityEngine
 	}
 
 	public class TextAsset : Object { public string text; }
-	public class Sprite : Object { }
+	public class Sprite : Object { internal string path; }
 	public class AudioClip : Object { }
 
 	// Prefabs registered by path (by the host, as the editor would build them), and the files of the
@@ -178,7 +178,7 @@ namespace UnityEngine
 		{
 			if (loaded.TryGetValue(file, out var o)) return o;
 			string name = Path.GetFileNameWithoutExtension(file);
-			o = file.EndsWith(".png") ? new Sprite { name = name } : (Object)new TextAsset { name = name, text = File.ReadAllText(file) };
+			o = file.EndsWith(".png") ? new Sprite { name = name, path = Path.ChangeExtension(Path.GetRelativePath(Root, file), null) } : (Object)new TextAsset { name = name, text = File.ReadAllText(file) };
 			return loaded[file] = o;
 		}
 	}
