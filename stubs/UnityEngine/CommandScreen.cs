@@ -65,7 +65,7 @@ namespace UnityEngine
 			return null;
 		}
 
-		static string Press(string path, bool down)
+		public static string Press(string path, bool down)
 		{
 			var go = Resolve(path);
 			if (go == null) return "no object " + path;
@@ -81,7 +81,7 @@ namespace UnityEngine
 		// A press and release: the pointer handlers, then the click, which a Button takes only while enabled.
 		public static string Tap(string path) { return Press(path, true) ?? Release(path); }
 
-		static string Release(string path)
+		public static string Release(string path)
 		{
 			var go = Resolve(path);
 			string error = Press(path, false);

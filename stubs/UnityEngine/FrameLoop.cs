@@ -18,7 +18,7 @@ namespace UnityEngine
 		static readonly List<(MonoBehaviour target, string method, float at)> invokes = new List<(MonoBehaviour, string, float)>();
 		static readonly List<(Object obj, float at)> doomed = new List<(Object, float)>();
 		static readonly Dictionary<(Type, string), MethodInfo> messages = new Dictionary<(Type, string), MethodInfo>();
-		public static readonly FrameContext Context = new FrameContext();
+		public static FrameContext Context { get; private set; } = new FrameContext();
 
 		class Routine { public MonoBehaviour owner; public IEnumerator e; public float wake; public int frame; public bool done; }
 
@@ -61,13 +61,14 @@ namespace UnityEngine
 			}
 		}
 
-		// Ends the scene as a restart would: every object goes, unsaved PlayerPrefs are dropped, time starts again.
+		// Ends the scene as a restart would: every object goes, callbacks still on their way are dropped with the
+		// old context, unsaved PlayerPrefs are lost, time starts again.
 		public static void Reset()
 		{
 			foreach (var r in roots.ToArray()) DestroyNow(r);
 			foreach (var b in behaviours) b.destroyed = true;
 			roots.Clear(); behaviours.Clear(); routines.Clear(); invokes.Clear(); doomed.Clear();
-			while (Context.queue.TryDequeue(out _)) { }
+			Context = new FrameContext();
 			Resources.registered.Clear();
 			PlayerPrefs.values = null;
 			Time.time = 0; Time.frameCount = 0;
