@@ -20,6 +20,7 @@ public class Play : IDisposable
 	public const string Canvas = "MainManager/Canvas/";
 	static Process server;
 	static readonly int port = FreePort();
+	StringWriter log;
 	public readonly string save = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
 
 	static Play() { Environment.SetEnvironmentVariable("http_proxy", "http://127.0.0.1:" + port); }
@@ -54,8 +55,11 @@ public class Play : IDisposable
 		server = null;
 	}
 
+	readonly bool withServer;
+
 	public Play(bool withServer = true, int seed = 1)
 	{
+		this.withServer = withServer;
 		if (withServer) StartServer();
 		Environment.SetEnvironmentVariable("GAME_SAVE_DIR", save);
 		UnityEngine.Random.InitState(seed);
@@ -67,14 +71,17 @@ public class Play : IDisposable
 	{
 		FrameLoop.Reset();
 		Debug.errorCount = 0;
+		Console.SetError(log = new StringWriter());
 		Scene.Build();
 		Step();
+		// A player takes longer than the handshake to reach anything that calls the server.
+		if (withServer) Until(() => Client.Instance.IsReady() == ServerState.Success);
 	}
 
 	public void Dispose()
 	{
 		FrameLoop.Reset();
-		Assert.Equal(0, Debug.errorCount);
+		Assert.True(Debug.errorCount == 0, string.Join("\n", log.ToString().Split('\n').Where(l => l.StartsWith("E") || l.StartsWith("   at")).Take(30)));
 	}
 
 	public void Step(int frames = 1, float dt = 1 / 30f) { for (int i = 0; i < frames; i++) FrameLoop.Step(dt); }
@@ -93,7 +100,7 @@ public class Play : IDisposable
 		}
 	}
 
-	public GameObject Find(string path) { return CommandScreen.Resolve(path.StartsWith("MainManager") || path.Contains("(Clone)") ? path : Canvas + path); }
+	public GameObject Find(string path) { return CommandScreen.Resolve(path) ?? CommandScreen.Resolve(Canvas + path); }
 
 	public bool Shown(string path) { var go = Find(path); return go != null && go.activeInHierarchy; }
 
@@ -123,7 +130,7 @@ public class Play : IDisposable
 	public void NewPlayer(string name = "テスト")
 	{
 		Wait(3);
-		Tap("StartPanel/first_p");
+		if (Shown("StartPanel/first_p")) Tap("StartPanel/first_p");
 		Tap("StartPanel/touch_to_");
 		for (int i = 0; i < 8; i++) Tap("OPED(Clone)");
 		Type("StartPanel/new_panel_/input", name);
