@@ -162,8 +162,8 @@ public class Actor : MonoBehaviour{
 	{
 		int iCount = t.childCount;
 		Transform trp = null;
-		// Each child overwrites ssroot, so it ends as the last child's component, or null.
-		for (int i = 0; i < iCount; ++i) {
+		// The first child holding a root is the fighter's own; the effect that Init adds comes after it.
+		for (int i = 0; i < iCount && null == ssroot; ++i) {
 			trp = t.GetChild(i);
 			ssroot = trp.gameObject.GetComponent<Script_SpriteStudio_PartsRoot>();
 		}

@@ -438,27 +438,32 @@ public class BattleController : MonoBehaviour {
 			}
 		}
 		foreach (var eObj in ene) {
-			var scrE = eObj.GetComponent<BattleCardScript>();
-			if(turnDelay == 0.0f){
-				if(scrE.CardNumber != 2 && scrE.LeftTopNum >= 1 - test){
-					test++;
-				}
-			}
-			turnBattleAction(eObj,ply2[test]);
+			ActionActor = FlgInit(e_actor);
+			eObj.GetComponent<BattleCardScript>().switchView();
+			turnBattleAction(eObj,ply2[ene.IndexOf(eObj)]);
 
 			yield return new WaitForSeconds (turnDelay);
-			turnDelay = 0f;
+			while(turnDelay == 0f && !ActionActor.AnimeFinishFlg){ yield return null; }
 		}
 		if(this.currentEnemy.id == 5){
 			yield return new WaitForSeconds (2f);
 		}
 		foreach (var pObj in ply2) {
-			turnBattleAction(pObj,ene2[test]);
+			ActionActor = FlgInit(p_actor);
+			turnBattleAction(pObj,ene2[ply2.IndexOf(pObj)]);
 			yield return new WaitForSeconds (turnDelay);
-			turnDelay = 0f;
-			test++;
+			while(turnDelay == 0f && !ActionActor.AnimeFinishFlg){ yield return null; }
 		}
-		btl.turnstart();
+		e_actor.efectCheck();
+		p_actor.efectCheck();
+		bool end = e_actor.hp.val <= 0 || p_actor.hp.val <= 0;
+		statusArea.transform.FindChildEx("finish").gameObject.SetActive(end);
+		if(!end){
+			settingCard("e");
+			settingCard("p");
+			btl.turnstart();
+		}
+		btl.triggerCheckTutorial("sentouOwari");
 	}
 	private void turnBattleAction(GameObject attacker,GameObject defender){
 		var atk = attacker.GetComponent<BattleCardScript>();

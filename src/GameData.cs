@@ -362,7 +362,7 @@ public class GameData : SingletonMonoBehaviour<GameData> {
 		user.animationSpeed = 1;
 	}
 
-	public int switchSpeed(bool up = true) {
+	public int switchSpeed(bool up = false) {
 		if (!up) {
 			return user.animationSpeed;
 		}
