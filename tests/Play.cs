@@ -41,6 +41,9 @@ public class Play : IDisposable
 		while (!Directory.Exists(Path.Combine(root, "stubs"))) root = Path.GetDirectoryName(root);
 		server = Process.Start(new ProcessStartInfo("dotnet", $"{root}/stubs/GameServer/bin/Debug/net10.0/GameServer.dll --urls http://127.0.0.1:{port} {Path.GetTempPath()}game-test-server-{port}")
 			{ RedirectStandardOutput = true, RedirectStandardError = true });
+		// Its logs are drained, as a full pipe would stop it.
+		server.BeginOutputReadLine();
+		server.BeginErrorReadLine();
 		AppDomain.CurrentDomain.ProcessExit += (s, e) => StopServer();
 		for (int i = 0; i < 200; i++)
 		{
