@@ -95,11 +95,13 @@ public class Play : IDisposable
 	public void Until(Func<bool> condition, double seconds = 15)
 	{
 		var clock = Stopwatch.StartNew();
-		while (!condition())
+		for (double last = 0; !condition(); )
 		{
 			Assert.True(clock.Elapsed.TotalSeconds < seconds, "timed out");
 			Thread.Sleep(5);
-			Step();
+			double now = clock.Elapsed.TotalSeconds;
+			Step(1, (float)(now - last));
+			last = now;
 		}
 	}
 
@@ -129,7 +131,8 @@ public class Play : IDisposable
 
 	public static GameData Data { get { return GameData.Instance; } }
 
-	// The title, the opening story and the name form, up to the map with the news closed.
+	// The title, the opening story and the name form, up to the map with the news closed and the presents' real
+	// money read back from the server.
 	public void NewPlayer(string name = "テスト")
 	{
 		Wait(3);
@@ -142,6 +145,7 @@ public class Play : IDisposable
 		Tap("newsPanel/newsObject/close");
 		Until(() => Shown("newsPanel/presentObject"));
 		Tap("newsPanel/presentObject/close");
+		Until(() => Data.calculateRealMoney() == 3);
 		Wait(3);
 	}
 }

@@ -11,6 +11,7 @@ public class StartTests
 	{
 		using (var play = new Play())
 		{
+			MainManager.Instance.switchingPanel(1);
 			play.Wait(2);
 			Assert.False(play.Shown("StartPanel/touch_to_"));
 			play.Tap("StartPanel/first_p");

@@ -1,6 +1,6 @@
 // Stand-in for the device's screen and touch input: typed commands, one a line (show, tap PATH,
-// type PATH TEXT, hold PATH SECONDS, wait SECONDS, quit). PATH is object names from a root joined by '/',
-// name#N for the Nth sibling of that name.
+// type PATH TEXT (a Slider takes a number), hold PATH SECONDS, wait SECONDS, quit). PATH is object names from
+// a root joined by '/', name#N for the Nth sibling of that name.
 using System;
 using System.Collections.Concurrent;
 using System.Diagnostics;
@@ -95,10 +95,12 @@ namespace UnityEngine
 			return null;
 		}
 
-		// Typed one character at a time, as a keyboard would.
+		// Typed one character at a time, as a keyboard would; on a Slider, the number is where it is dragged to.
 		public static string Type(string path, string text)
 		{
 			var go = Resolve(path);
+			var slider = go == null ? null : go.GetComponent<Slider>();
+			if (slider != null && go.activeInHierarchy && float.TryParse(text, out var v)) { slider.value = v; return null; }
 			var field = go == null ? null : go.GetComponent<InputField>();
 			if (field == null || !go.activeInHierarchy) return "no input field shown at " + path;
 			field.text = "";
