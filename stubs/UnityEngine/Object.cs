@@ -51,7 +51,7 @@ namespace UnityEngine
 	public class GameObject : Object
 	{
 		internal readonly List<Component> components = new List<Component>();
-		internal bool asset, active = true, shownActive;
+		internal bool asset, active = true;
 		public Transform transform { get; }
 		public GameObject gameObject { get { return this; } }
 
