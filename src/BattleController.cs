@@ -438,6 +438,7 @@ public class BattleController : MonoBehaviour {
 			}
 		}
 		foreach (var eObj in ene) {
+			if(e_actor.hp.val <= 0 || p_actor.hp.val <= 0){ break; }
 			ActionActor = FlgInit(e_actor);
 			eObj.GetComponent<BattleCardScript>().switchView();
 			turnBattleAction(eObj,ply2[ene.IndexOf(eObj)]);
@@ -449,6 +450,7 @@ public class BattleController : MonoBehaviour {
 			yield return new WaitForSeconds (2f);
 		}
 		foreach (var pObj in ply2) {
+			if(e_actor.hp.val <= 0 || p_actor.hp.val <= 0){ break; }
 			ActionActor = FlgInit(p_actor);
 			turnBattleAction(pObj,ene2[ply2.IndexOf(pObj)]);
 			yield return new WaitForSeconds (turnDelay);

@@ -94,7 +94,7 @@ public class BattleTests
 			StartBattle(play, 2);
 			BattleController.p_actor.hp.val = 1;
 			Deal(play, "e", 1, 1, 5);
-			Deal(play, "p", 1, 2, 1);
+			Deal(play, "p", 1, 1, 1);
 			Turn(play, 1);
 			Finish(play);
 			Assert.False(Play.Data.map[2].IsClear);
