@@ -357,7 +357,7 @@ public class Client : SingletonMonoBehaviour<Client>
 			ObservableWWW.Post(url, wForm_)
 				.Timeout(TimeSpan.FromSeconds(5))
 				.OnErrorRetry((Exception ex) => {
-					ErrorHandShake(rsa,ex);
+					stringExtensions.lol("Login Retry :"+ex.Message);
 				},5,TimeSpan.FromSeconds(3))
 				.Subscribe(x => SuccessHandShake(rsa, x),ex=>ErrorHandShake(rsa,ex));
 		}
@@ -447,7 +447,7 @@ public class Client : SingletonMonoBehaviour<Client>
 		ObservableWWW.Post(url, wForm_)
 			.Timeout(TimeSpan.FromSeconds(5))
 			.OnErrorRetry((Exception ex) => {
-				ErrorSendServer(ex);
+				stringExtensions.lol("Send Retry :"+ex.Message);
 			},3,TimeSpan.FromSeconds(30))
 			.Subscribe(x => SuccessSendServer(x,receiver),ex=>ErrorSendServer(ex));
 		

@@ -72,6 +72,8 @@ public class Play : IDisposable
 	// A new start of the app on the same save folder.
 	public void Restart()
 	{
+		// The errors of the run before a restart count too.
+		if (log != null) NoErrors();
 		FrameLoop.Reset();
 		Debug.errorCount = 0;
 		Console.SetError(log = new StringWriter());
@@ -81,9 +83,24 @@ public class Play : IDisposable
 		if (withServer) Until(() => Client.Instance.IsReady() == ServerState.Success);
 	}
 
+	// A restart, and a returning player's taps on the title up to the map.
+	public void Return()
+	{
+		Restart();
+		Wait(3);
+		Tap("StartPanel/first_p");
+		Tap("StartPanel/touch_to_");
+		Wait(4);
+	}
+
 	public void Dispose()
 	{
 		FrameLoop.Reset();
+		NoErrors();
+	}
+
+	void NoErrors()
+	{
 		Assert.True(Debug.errorCount == 0, string.Join("\n", log.ToString().Split('\n').Where(l => l.StartsWith("E") || l.StartsWith("   at")).Take(30)));
 	}
 

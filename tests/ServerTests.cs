@@ -38,12 +38,19 @@ public class ServerTests
 	}
 
 	[Fact]
-	public void WithoutTheServerTheHandshakeEndsInError()
+	public void TheHandshakeIsRetriedAndEndsInErrorOnlyWithoutTheServer()
 	{
 		Play.StopServer();
 		using (var play = new Play(withServer: false))
 		{
-			play.Until(() => Client.Instance.IsReady() == ServerState.Error);
+			// The first try finds no server; a retry finds it started.
+			System.Threading.Thread.Sleep(500);
+			play.Step();
+			Play.StartServer();
+			play.Until(() => Client.Instance.IsReady() == ServerState.Success);
+			Play.StopServer();
+			play.Restart();
+			play.Until(() => Client.Instance.IsReady() == ServerState.Error, 30);
 			play.Wait(5);
 		}
 	}
