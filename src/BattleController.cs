@@ -367,10 +367,10 @@ public class BattleController : MonoBehaviour {
 				isNeed = checkGroup(card.rewa_grp1);
 			}
 			if(card.rewa_grp2 != 0){
-				isNeed = checkGroup(card.rewa_grp2);
+				isNeed &= checkGroup(card.rewa_grp2);
 			}
 			if(card.rewa_grp3 != 0){
-				isNeed = checkGroup(card.rewa_grp3);
+				isNeed &= checkGroup(card.rewa_grp3);
 			}
 			if(isNeed){
 				SingletonMonoBehaviour<GameData>.Instance.updateGetSpecialCard(card.id);

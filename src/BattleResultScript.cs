@@ -92,8 +92,8 @@ public class BattleResultScript : MonoBehaviour
 		{
 			win.SetActive(true);
 		}
-		this.PanelTouch();
 		IsTouch = true;
+		this.PanelTouch();
 	}
 
 	public void PanelTouch()
@@ -234,8 +234,17 @@ public class BattleResultScript : MonoBehaviour
 			{
 				SingletonMonoBehaviour<SoundManager>.Instance.EffectSoundPlay(SoundManager.EffectSound.levelUP);
 				olv += 1;
-				expSlider.maxValue = SingletonMonoBehaviour<GameData>.Instance.level[olv + 1].need_exp;
-				expSlider.value = oexp = 0;
+				if (SingletonMonoBehaviour<GameData>.Instance.level.Keys.Any(aaa => aaa == olv + 1))
+				{
+					expSlider.maxValue = SingletonMonoBehaviour<GameData>.Instance.level[olv + 1].need_exp;
+					expSlider.value = oexp = 0;
+				}
+				else
+				{
+					expSlider.maxValue = 1;
+					expSlider.value = 1;
+					gexp = -1;
+				}
 				levelup.SetActive(true);
 				if (showstatus == 2)
 				{

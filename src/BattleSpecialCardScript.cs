@@ -183,6 +183,7 @@ public class BattleSpecialCardScript : MonoBehaviour {
 
 
 			if (this.GetComponent<Button> ().onClick.GetPersistentEventCount() < 1) {
+				this.GetComponent<Button> ().onClick.RemoveAllListeners ();
 				this.GetComponent<Button> ().onClick.AddListener (() => OnClickOwnCard ());
 
 			}

@@ -200,12 +200,8 @@ public class BattleTests
 			Assert.All(fighters, a => Assert.Equal((2f, 2f), (a.ssroot.RateTimeAnimation, a.ssefct.RateTimeAnimation)));
 			Assert.Equal(Color.white, play.Find(Battle + "buttons/speed").GetComponent<Image>().color);
 			Play.Data.SaveSave();
-			play.Restart();
+			play.Return();
 			Assert.Equal(2, Play.Data.switchSpeed());
-			play.Wait(3);
-			play.Tap("StartPanel/first_p");
-			play.Tap("StartPanel/touch_to_");
-			play.Wait(4);
 			StartBattle(play, 2);
 			Assert.Equal(1f, BattleController.p_actor.ssroot.RateTimeAnimation);
 			Assert.Equal(1f, BattleController.e_actor.ssroot.RateTimeAnimation);
@@ -268,6 +264,8 @@ public class BattleTests
 		using (var play = Ready())
 		{
 			for (int n = 2; n <= 46; n++) Play.Data.updateClearMap(n);
+			// one exp short of the top level
+			Play.Data.ExpCalculation(Play.Data.level.Values.Sum(l => l.need_exp) - 1);
 			StartBattle(play, 47);
 			BattleController.e_actor.hp.val = 1;
 			Deal(play, "e", 1, 1, 1);
@@ -280,6 +278,7 @@ public class BattleTests
 			Assert.Null(GameObject.Find("OPED(Clone)"));
 			play.Restart();
 			Assert.True(Play.Data.ending);
+			Assert.Equal(30, Play.Data.playerLevel);
 		}
 	}
 }
