@@ -52,7 +52,7 @@ public class Gacya : MonoBehaviour {
 		int n2ObjectCount = this.transform.childCount;
 		// スクリプトコンポーネントをプレハブ内部から検索
 		UnityEngine.Transform TransformGet = null;
-		for(int i = 0 ; i < n2ObjectCount ; i++)
+		for(int i = 0 ; i < n2ObjectCount && null == this.ssroot ; i++)
 		{
 			TransformGet = this.transform.GetChild(i);
 			this.ssroot = TransformGet.gameObject.GetComponent<Script_SpriteStudio_PartsRoot>();

@@ -99,17 +99,18 @@ public class ItemInfoController : MonoBehaviour
 				}else{
 					image.color = Color.black;
 					image.transform.GetChild(0).gameObject.SetActiveEx(true);
-					image.transform.GetChild(0).gameObject.GetComponent<Text>().text = SingletonMonoBehaviour<GameData>.Instance.map[item_idx[i]].name;
+					image.transform.GetChild(0).gameObject.GetComponent<Text>().text = SingletonMonoBehaviour<GameData>.Instance.map[AreaGrp[selectedAreaIdx].maps[i]].name;
 				}
 			}
 		}
 
 		int result=0;
 		/*3..spclCard*/
+		reward_obj_2.SetActive(AreaGrp[selectedAreaIdx].reward.Length > 1);
 		for(int i=0; i < AreaGrp[selectedAreaIdx].reward.Length; i++)
 		{
 			int index = AreaGrp[selectedAreaIdx].reward[i];
-			// Index 0 fills reward_obj_1, and every later index fills reward_obj_2.
+			// Index 0 fills reward_obj_1, and every later index fills reward_obj_2, shown only then.
 			GameObject reward_buffer = (i == 0) ? reward_obj_1 : reward_obj_2;/*二枚あったりなかったりだから；；*/
 
 			if(SingletonMonoBehaviour<GameData>.Instance.specialcard[index].IsHas)

@@ -70,7 +70,6 @@ public class NewsController : MonoBehaviour
 			msg.Init (false, false, true);
 			msg.txt.text = "表示できるお知らせはありません";
 			msg.ok.onClick.AddListener (() => {
-				msg.OnClickOkeyBtn ();
 				CheckBox ();
 			});
 		} else {
@@ -107,6 +106,8 @@ public class NewsController : MonoBehaviour
 				presentObject.SetActive (true);
 				presentText.text = txt;
 
+			} else {
+				CheckBox ();
 			}
 		} else {
 			CheckBox ();

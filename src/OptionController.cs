@@ -21,6 +21,8 @@ public class OptionController : MonoBehaviour
 	[SerializeField] private Text tmp_newsTest;
 	#endregion
 	private GameObject content_box;
+	// サーバーがゆるたまを増やした後の呼び出し中
+	private bool realMoneyGranted;
 	#endregion
 
 	#region ボタンアクション
@@ -93,7 +95,8 @@ public class OptionController : MonoBehaviour
 		dataToEmail = dataToEmail + "OS       : " + SystemInfo.operatingSystem
 			+ NEW_LINE_STRING;
 
-		dataToEmail = dataToEmail + "Ver      : ";
+		dataToEmail = dataToEmail + "Ver      : " + Application.version
+			+ NEW_LINE_STRING;
 
 		dataToEmail = dataToEmail + "Language : "
 			+ Application.systemLanguage
@@ -151,9 +154,14 @@ public class OptionController : MonoBehaviour
 		// 入力した情報をセット
 		switch (tmp [code_no].type) {
 		case "real_money":
-			// サーバー側にRealmoneyを増やすリクエスタ
-			SingletonMonoBehaviour<Client>.Instance.
-			setRealmoneyUpdate(tmp[code_no].count, exeUsingCodeSuccess, "SerialCode[" + ipt.text + "]");
+			// サーバー側にRealmoneyを増やすリクエスタ。処理済みにして完了を表示するのは増えてから
+			if (!realMoneyGranted) {
+				string code = ipt.text;
+				ipt.text = string.Empty;
+				SingletonMonoBehaviour<Client>.Instance.
+				setRealmoneyUpdate(tmp[code_no].count, (r) => exeUsingCodeSuccess(r, ipt, code), "SerialCode[" + code + "]");
+				return;
+			}
 			break;
 
 		case "game_money" :
@@ -183,8 +191,12 @@ public class OptionController : MonoBehaviour
 		ipt.text = string.Empty;
 	}
 
-	void exeUsingCodeSuccess(IDictionary responsse){
+	void exeUsingCodeSuccess(IDictionary responsse, InputField ipt, string code){
 		if ((string)responsse ["status"] == "OK") {
+			realMoneyGranted = true;
+			ipt.text = code;
+			EnterSendCode (ipt);
+			realMoneyGranted = false;
 			SingletonMonoBehaviour<MainManager>.Instance.resetUserStatus ();
 			SingletonMonoBehaviour<GameData>.Instance.SaveSave();
 		}

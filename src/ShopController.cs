@@ -221,6 +221,8 @@ public class ShopController : MonoBehaviour
 		}
 		else if (GameData.Instance.calculateRealMoney(-1) < 0)
 		{
+			scr.Init(false, false, true);
+			scr.txt.text = "ゆるたまが不足しています（必要数 " + 1 + "）";
 			return;
 		}
 		else
@@ -248,9 +250,9 @@ public class ShopController : MonoBehaviour
 		{
 			GameData.Instance.updateEnergyFullKaihuku();
 			MainManager.Instance.resetUserStatus();
-			MainManager.Instance.ctrlMenu().swiUpdaaaa(true);
 			GameData.Instance.SaveSave();
 		}
+		MainManager.Instance.ctrlMenu().swiUpdaaaa(true);
 	}
 
 	/// <summary>

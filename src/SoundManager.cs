@@ -135,12 +135,11 @@ public class SoundManager : SingletonMonoBehaviour<SoundManager>
 	{
 		if (this.musicSource.clip != clip)
 		{
-			this.musicSource.clip = clip;
-			
 			if (this.musicSource.volume == 0f)
 			{
 				return;
 			}
+			this.musicSource.clip = clip;
 			this.musicSource.Play();
 		}
 	}

@@ -83,6 +83,7 @@ public class ScreenTests
 			Assert.Contains("おみやげ", Open(play, "omiyage"));
 			play.Tap("ItemInfoPanel/L");
 			Assert.Equal("関東", play.Text("ItemInfoPanel/area_name"));
+			Assert.False(play.Shown("ItemInfoPanel/reward/reward_obj_2"));
 			play.Tap("ItemInfoPanel/R");
 			Assert.Equal("北海道・東北", play.Text("ItemInfoPanel/area_name"));
 			var owned = play.Find("ItemInfoPanel/items_area/item_1").GetComponent<Image>();
@@ -191,7 +192,17 @@ public class ScreenTests
 		{
 			Open(play, "option");
 			play.Tap("OptionPanel/buttons/serial");
+			// Not granted while the server can't be reached, so not used either.
+			Play.StopServer();
 			SendCode(play, "5dc8tv1mh");
+			play.Wait(1);
+			Assert.False(play.Shown("msgPanel"));
+			Play.StartServer();
+			play.Return();
+			Open(play, "option");
+			play.Tap("OptionPanel/buttons/serial");
+			SendCode(play, "5dc8tv1mh");
+			play.Until(() => play.Shown("msgPanel"));
 			Assert.Equal("ゆるたま[5]を入手しました", play.Message());
 			play.Until(() => play.Text("MenuPanel/userinfo/realMoney") == "8");
 			SendCode(play, "5dc8tv1mh");
@@ -209,12 +220,21 @@ public class ScreenTests
 			Open(play, "option");
 			play.Tap("OptionPanel/buttons/sounds");
 			Assert.Equal("100", play.Text("OptionPanel/content/sounds/music/value"));
-			play.Type("OptionPanel/content/sounds/music", "40");
+			play.Type("OptionPanel/content/sounds/music", "0");
 			play.Type("OptionPanel/content/sounds/effect", "0");
-			Assert.Equal("40", play.Text("OptionPanel/content/sounds/music/value"));
-			Assert.Equal(0.4f, SoundManager.Instance.musicSource.volume);
+			Assert.Equal(0f, SoundManager.Instance.musicSource.volume);
 			Assert.Equal(0f, SoundManager.Instance.efxSource.volume);
 			play.Tap("OptionPanel/content/sounds/close");
+			// The title's and the map's music, asked for while silent, play once the volume is up.
+			play.Return();
+			Open(play, "option");
+			play.Tap("OptionPanel/buttons/sounds");
+			play.Type("OptionPanel/content/sounds/music", "40");
+			Assert.Equal("40", play.Text("OptionPanel/content/sounds/music/value"));
+			Assert.Equal(0.4f, SoundManager.Instance.musicSource.volume);
+			play.Tap("OptionPanel/content/sounds/close");
+			play.Tap("MenuPanel/footer/map");
+			Assert.True(SoundManager.Instance.musicSource.isPlaying);
 			play.Restart();
 			Assert.Equal(40, PlayerPrefs.GetInt("MUSIC"));
 			Assert.Equal(0.4f, SoundManager.Instance.musicSource.volume);

@@ -96,6 +96,11 @@ namespace UnityEngine
 			get { return System.Globalization.CultureInfo.CurrentUICulture.TwoLetterISOLanguageName == "ja" ? SystemLanguage.Japanese : SystemLanguage.English; }
 		}
 		public static void OpenURL(string url) { Console.WriteLine("OpenURL " + url); }
+		// The game's version, which Unity takes from the player settings: here the game assembly's.
+		public static string version
+		{
+			get { return AppDomain.CurrentDomain.GetAssemblies().First(a => a.GetName().Name == "Assembly-CSharp").GetName().Version.ToString(); }
+		}
 	}
 
 	public static class SystemInfo
