@@ -132,7 +132,7 @@ public class Actor : MonoBehaviour{
 		// Because this is set only here, a "def" effect reduces damage only after its first
 		// turn-end check.
 		efe_flg = true;
-		("ターン効果中：" + efe_type + "-->" + efe_turn + "回目").lol();
+		("ターン効果中：" + efe_type + "-->" + efe_turn + "回目").Log();
 		switch(efe_type){
 			case "refHP":
 				// 数値はパーセントで入れてっかんね
@@ -204,13 +204,13 @@ public class Actor : MonoBehaviour{
 				// ターン制効果がDEF（全守り）ならを加味
 				if(turn_efe_type == "def"){ dem += turn_efe_val; }
 				
-				("" + hitDmage + " > " + efe_val + "--" + turn_efe_val + " = " + dem).lol();
+				("" + hitDmage + " > " + efe_val + "--" + turn_efe_val + " = " + dem).Log();
 				// Both percentages add up. Example: 200 damage with def 30 and turn def 20 gives
 				// 0.5, so 100 is dealt. A total above 100 would go negative, so it is clamped to
 				// 0.
 				dem /= 100;
 				hitDmage -= (int)(hitDmage * dem);
-				(hitDmage + " .. ").lol();
+				(hitDmage + " .. ").Log();
 				if(hitDmage < 0){ hitDmage = 0; }
 				GameObject ob = MainManager.Instance.InstantiateGameObject(
 					(Resources.Load("Prefabs/DamegePopArea") as GameObject), this.transform);

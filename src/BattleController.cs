@@ -190,7 +190,7 @@ public class BattleController : MonoBehaviour {
 			nowloading.SetActive(false);
 			StartCoroutine(MainManager.Instance.stopNowLoading(0));
 			MainManager.Instance.switchingPanel(3);
-			string.Concat("BattleStartError--",e.Message).lol();
+			string.Concat("BattleStartError--",e.Message).Log();
 		}
 	}
 	IEnumerator stopLoading(){
@@ -499,8 +499,8 @@ public class BattleController : MonoBehaviour {
 		int damage = 0;
 		
 		if(atk.owner == "p"){//プレイヤー側でデバッグ表示
-			("攻撃側レベル" + atk.culcLevel).lol();
-			("防御側レベル" + dfe.culcLevel).lol();
+			("攻撃側レベル" + atk.culcLevel).Log();
+			("防御側レベル" + dfe.culcLevel).Log();
 		}
 		switch(atk.CardNumber){
 			case 1://通常攻撃

@@ -56,7 +56,7 @@ public class BattleTutorialScript : MonoBehaviour {
 		// null-check it.
 		if (!GameData.Instance.IsNeed_BtlTutorial) {
 			
-		stringExtensions.lol ("....delete_tutorial");
+		stringExtensions.Log ("....delete_tutorial");
 		end_tutorial();
 		return;
 

@@ -260,7 +260,7 @@ public class Client : SingletonMonoBehaviour<Client>
 		data.Add("receipt", reciept);
 		var url = apiUrl + createProductApplePath;
 		Send(url, data, receiver);
-		stringExtensions.lol("Apple_end");
+		stringExtensions.Log("Apple_end");
 		return;
 	}
 	
@@ -280,7 +280,7 @@ public class Client : SingletonMonoBehaviour<Client>
 		var url = apiUrl + createProductGooglePath;
 
 		Send(url, data, receiver);
-		stringExtensions.lol("Google_end");
+		stringExtensions.Log("Google_end");
 		return;
 	}
 
@@ -302,7 +302,7 @@ public class Client : SingletonMonoBehaviour<Client>
 		if (pattern.Contains("token"))
 		{//認証後のトークンを取得
 			Client.token = (string)pattern["token"];
-			stringExtensions.lol("token received");
+			stringExtensions.Log("token received");
 		}
 		if (pattern.Contains("data"))
 		{//認証後の共通鍵を取得
@@ -321,7 +321,7 @@ public class Client : SingletonMonoBehaviour<Client>
 			this.rm.IV= Convert.FromBase64String(Client.iv);
 			
 			this.state = ServerState.Success;
-			stringExtensions.lol("Login Success");
+			stringExtensions.Log("Login Success");
 		}
 	}
 	/// <summary>
@@ -335,7 +335,7 @@ public class Client : SingletonMonoBehaviour<Client>
 		rsa.Clear();
 		errMsg("ネットワークの接続が出来ませんでした\n通信状況を確認しアプリの再起動をしてください");
 		state = ServerState.Error;
-		stringExtensions.lol("Login Error :"+ex.ToString());
+		stringExtensions.Log("Login Error :"+ex.ToString());
 	}
 	/// <summary>
 	/// サーバーへの認証メソッド
@@ -352,12 +352,12 @@ public class Client : SingletonMonoBehaviour<Client>
 			wForm_.AddField("encrypt", "no"); 
 			wForm_.AddField("public_key", ConvertPublicKey(rsa.ExportParameters(false))); 
 
-			stringExtensions.lol(url+"?"+Encoding.UTF8.GetString(wForm_.data));
+			stringExtensions.Log(url+"?"+Encoding.UTF8.GetString(wForm_.data));
 			
 			ObservableWWW.Post(url, wForm_)
 				.Timeout(TimeSpan.FromSeconds(5))
 				.OnErrorRetry((Exception ex) => {
-					stringExtensions.lol("Login Retry :"+ex.Message);
+					stringExtensions.Log("Login Retry :"+ex.Message);
 				},5,TimeSpan.FromSeconds(3))
 				.Subscribe(x => SuccessHandShake(rsa, x),ex=>ErrorHandShake(rsa,ex));
 		}
@@ -440,14 +440,14 @@ public class Client : SingletonMonoBehaviour<Client>
 		wForm_.AddField("encrypt", "yes"); 
 		wForm_.AddField("token", Client.token);
 		wForm_.AddField("data", Encrypt(json));
-		stringExtensions.lol("Send");
+		stringExtensions.Log("Send");
 		
-		stringExtensions.lol(url);
+		stringExtensions.Log(url);
 		
 		ObservableWWW.Post(url, wForm_)
 			.Timeout(TimeSpan.FromSeconds(5))
 			.OnErrorRetry((Exception ex) => {
-				stringExtensions.lol("Send Retry :"+ex.Message);
+				stringExtensions.Log("Send Retry :"+ex.Message);
 			},3,TimeSpan.FromSeconds(30))
 			.Subscribe(x => SuccessSendServer(x,receiver),ex=>ErrorSendServer(ex));
 		

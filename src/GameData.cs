@@ -302,7 +302,7 @@ public class GameData : SingletonMonoBehaviour<GameData> {
 	/// </summary>
 	public void SaveSave (string s = "") {
 		if (IsSave) {
-			stringExtensions.lol("【保存】" + s);
+			stringExtensions.Log("【保存】" + s);
 			GetComponent<JSONs>().Write<SaveData>(user, SavefName);
 		}
 	}

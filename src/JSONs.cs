@@ -54,7 +54,7 @@ public class JSONs : MonoBehaviour{
 
 			reData = JsonReader.Deserialize<T>(jsonString);
 		}catch(System.Exception){
-			"savedataあるらしいけど取得できず".lol();
+			"savedataあるらしいけど取得できず".Log();
 			reData = null;
 		}
 		return reData;

@@ -66,7 +66,7 @@ public class SetPlayerPrefs : MonoBehaviour
     PlayerPrefs.SetInt("SOUNDS_EFFECT",v2);
     // Writes to disk only when a value differs from what was loaded on enable.
     if(n_1 != v1 || n_2 != v2){
-      ("**[save]**" + v1 + "==" + v2).lol();
+      ("**[save]**" + v1 + "==" + v2).Log();
       PlayerPrefs.Save();
     }
     

@@ -96,7 +96,7 @@ public class ShopController : MonoBehaviour
 		SA_Singleton<AndroidInAppPurchaseManager>.instance.addEventListener("on_billing_setup_finished", new DataEventHandlerFunction(OnBillingConnected));
 
 		string key = AndroidNativeSettings.Instance.base64EncodedPublicKey;
-		stringExtensions.lol("key:" + AndroidNativeSettings.Instance.base64EncodedPublicKey);
+		stringExtensions.Log("key:" + AndroidNativeSettings.Instance.base64EncodedPublicKey);
 
 		// googleストアのバインディングとキー
 		SA_Singleton<AndroidInAppPurchaseManager>.instance.loadStore(key);
@@ -283,7 +283,7 @@ public class ShopController : MonoBehaviour
 		}
 		else
 		{
-			stringExtensions.lol("GoogleStoreError");
+			stringExtensions.Log("GoogleStoreError");
 		}
 	}
 
@@ -311,7 +311,7 @@ public class ShopController : MonoBehaviour
 		}
 		else
 		{
-			stringExtensions.lol("Google_ProductList_non_Error");
+			stringExtensions.Log("Google_ProductList_non_Error");
 		}
 	}
 
@@ -347,7 +347,7 @@ public class ShopController : MonoBehaviour
 		}
 		else
 		{
-			stringExtensions.lol("shop_ctrl: [CreateGooglePurchaseDataSuccess] NGNGNGNGN!!!");
+			stringExtensions.Log("shop_ctrl: [CreateGooglePurchaseDataSuccess] NGNGNGNGN!!!");
 		}
 	}
 
@@ -387,7 +387,7 @@ public class ShopController : MonoBehaviour
 		}
 		else
 		{
-			stringExtensions.lol("**** Apple_nonList....");
+			stringExtensions.Log("**** Apple_nonList....");
 		}
 	}
 
@@ -397,8 +397,8 @@ public class ShopController : MonoBehaviour
 	/// <param name="responce">Responce.</param>
 	private void OnTransactionComplete(IOSStoreKitResponse responce)
 	{
-		stringExtensions.lol("OnTransactionComplete: " + responce.productIdentifier);
-		stringExtensions.lol("OnTransactionComplete: state: " + responce.state);
+		stringExtensions.Log("OnTransactionComplete: " + responce.productIdentifier);
+		stringExtensions.Log("OnTransactionComplete: state: " + responce.state);
 		switch (responce.state)
 		{
 		case InAppPurchaseState.Purchased:
@@ -412,15 +412,15 @@ public class ShopController : MonoBehaviour
 			break;
 
 		case InAppPurchaseState.Restored:
-			stringExtensions.lol("nothing-->");
+			stringExtensions.Log("nothing-->");
 			break;
 
 		case InAppPurchaseState.Deferred:
-			stringExtensions.lol("nothing-->");
+			stringExtensions.Log("nothing-->");
 			break;
 
 		case InAppPurchaseState.Failed:
-			stringExtensions.lol("nothing-->");
+			stringExtensions.Log("nothing-->");
 			break;
 		}
 	}

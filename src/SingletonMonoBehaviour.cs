@@ -12,7 +12,7 @@ public class SingletonMonoBehaviour<T> : MonoBehaviour where T : MonoBehaviour
 				instance = (T)FindObjectOfType(typeof(T));
 
 				if(instance == null){
-					("Error: An instance of " + typeof(T) + " is needed in the scene," + "but there is none.").lol();
+					("Error: An instance of " + typeof(T) + " is needed in the scene," + "but there is none.").Log();
 				}
 			}
 			return instance;

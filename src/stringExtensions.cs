@@ -6,7 +6,7 @@ public static class stringExtensions
 	/// <summary>
 	/// Debug.Logに出す
 	/// </summary>
-	public static void lol(this string s)
+	public static void Log(this string s)
 	{
 		Debug.Log(s);
 	}
