@@ -22,7 +22,7 @@ public class Actor : MonoBehaviour{
 	private bool efe_flg;
 	
 	private int first_frame_no;
-	private int hitDmage;
+	private int hitDamage;
 	private bool mprefFlg = true;
 
 	public bool shield_flg;
@@ -196,7 +196,7 @@ public class Actor : MonoBehaviour{
 			// 最初の一回だけにするよ
 			if(first_frame_no < FrameNoKeyData){ return; }
 			// ステータスをtry
-			if(hitDmage > 0){
+			if(hitDamage > 0){
 				float dem = 0;
 				if(efe_type == "def" && efe_flg){
 					dem = efe_val;
@@ -204,22 +204,22 @@ public class Actor : MonoBehaviour{
 				// ターン制効果がDEF（全守り）ならを加味
 				if(turn_efe_type == "def"){ dem += turn_efe_val; }
 				
-				("" + hitDmage + " > " + efe_val + "--" + turn_efe_val + " = " + dem).Log();
+				("" + hitDamage + " > " + efe_val + "--" + turn_efe_val + " = " + dem).Log();
 				// Both percentages add up. Example: 200 damage with def 30 and turn def 20 gives
 				// 0.5, so 100 is dealt. A total above 100 would go negative, so it is clamped to
 				// 0.
 				dem /= 100;
-				hitDmage -= (int)(hitDmage * dem);
-				(hitDmage + " .. ").Log();
-				if(hitDmage < 0){ hitDmage = 0; }
+				hitDamage -= (int)(hitDamage * dem);
+				(hitDamage + " .. ").Log();
+				if(hitDamage < 0){ hitDamage = 0; }
 				GameObject ob = MainManager.Instance.InstantiateGameObject(
 					(Resources.Load("Prefabs/DamegePopArea") as GameObject), this.transform);
 				DamagePopUpScript dmg = ob.GetComponent<DamagePopUpScript>();
-				dmg.SetDamege(hitDmage, own);
-				hp.damage(hitDmage);
+				dmg.SetDamege(hitDamage, own);
+				hp.damage(hitDamage);
 				// The Actor on obj gains MP equal to the final damage.
 				if(mprefFlg)
-					obj.GetComponent<Actor>().mp.refresh(hitDmage);
+					obj.GetComponent<Actor>().mp.refresh(hitDamage);
 			}
 		}
 	}
@@ -230,7 +230,7 @@ public class Actor : MonoBehaviour{
 		// apply this damage. Resetting first_frame_no makes the next numeric keyframe count as the
 		// first.
 		Actor ac = (own == "p")? BattleController.e_actor: BattleController.p_actor;
-		hitDmage = d; mprefFlg = mpref;
+		hitDamage = d; mprefFlg = mpref;
 		first_frame_no = 0;
 		ac.ssroot.FunctionUserData = new Library_SpriteStudio.FunctionCallBackUserData(OnUserData);
 	}

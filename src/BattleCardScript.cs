@@ -13,7 +13,7 @@ public class BattleCardScript : MonoBehaviour
     /// <summary>右下青色の数</summary>
     public int RightBottomNum = 0;
     /// <summary>個体値</summary>
-    public int culcLevel = 1;
+    public int calcLevel = 1;
     /// <summary>持ち主</summary>
     public string owner = string.Empty;
     /// <summary>最初のやつフラグ(チュートリアル用)</summary>
@@ -28,9 +28,9 @@ public class BattleCardScript : MonoBehaviour
 
     public void Init()
     {
-        if (this.gameObject.GetComponent<switchhhhObjectView>() && this.gameObject.GetComponent<switchhhhObjectView>().rtnObject() != null)
+        if (this.gameObject.GetComponent<SwitchObjectView>() && this.gameObject.GetComponent<SwitchObjectView>().rtnObject() != null)
         {
-            this.gameObject.GetComponent<switchhhhObjectView>().removObject();
+            this.gameObject.GetComponent<SwitchObjectView>().removeObject();
         }
         this.gameObject.SetActive(true);
         Transform tmp = this.transform.FindChild("Image").transform;
@@ -46,7 +46,7 @@ public class BattleCardScript : MonoBehaviour
         IsSelected = false;
         //持ち主取得
         owner = this.name;
-        culcLevel = this.owner == "p" ? BattleController.p_actor.level : BattleController.e_actor.level;
+        calcLevel = this.owner == "p" ? BattleController.p_actor.level : BattleController.e_actor.level;
         //初期化フラグはすべておろす
         first = false;
         spIdx = 0;
@@ -145,31 +145,31 @@ public class BattleCardScript : MonoBehaviour
             }
             else
             {
-                if (BattleSpecialCardScript.BtlSPCard.IsChoooose)
+                if (BattleSpecialCardScript.BtlSPCard.IsChoosing)
                 {
                     CardNumber = SingletonMonoBehaviour<GameData>.Instance.specialcard[BattleController.btl.SelectedSpecialCardNo].valu;
                     this.transform.FindChild("Image").gameObject.GetComponent<Image>().sprite = Array.Find(BattleController.btl.sprite_card, sprite => sprite.name.Equals("base_" + CardNumber.ToString()));
-                    BattleSpecialCardScript.BtlSPCard.endend();
+                    BattleSpecialCardScript.BtlSPCard.endChoose();
                 }
                 return;
             }
         }
-        if (this.gameObject.GetComponent<switchhhhObjectView>() == null)
+        if (this.gameObject.GetComponent<SwitchObjectView>() == null)
         {
             if (BattleController.btl.IsDoing == false)
             {
                 return;
             }
-            SelectSpacialAttack();
+            SelectSpecialAttack();
         }
         else
         {
-            GameObject tmp = this.gameObject.GetComponent<switchhhhObjectView>().rtnObject();
+            GameObject tmp = this.gameObject.GetComponent<SwitchObjectView>().rtnObject();
             if (tmp != null){
                 if (spIdx == 0)
                 {
                     //クリック時に戻す
-                    this.gameObject.GetComponent<switchhhhObjectView>().deActive();
+                    this.gameObject.GetComponent<SwitchObjectView>().deActive();
                     clickMove(this.gameObject);
                     return;
                 }
@@ -186,7 +186,7 @@ public class BattleCardScript : MonoBehaviour
                     msg.yes.onClick.AddListener(() =>
                     {
                         //クリック時に戻す
-                        this.gameObject.GetComponent<switchhhhObjectView>().deActive();
+                        this.gameObject.GetComponent<SwitchObjectView>().deActive();
                         clickMove(this.gameObject);
                         spIdx = 0;
                         msg.OnClickOkeyBtn();
@@ -200,7 +200,7 @@ public class BattleCardScript : MonoBehaviour
                 {
                     return;
                 }
-                SelectSpacialAttack();
+                SelectSpecialAttack();
             }
         }
         //カードクリック時に戻す
@@ -230,7 +230,7 @@ public class BattleCardScript : MonoBehaviour
         BattleController.btl.IsDoing = true;
         obj.GetComponent<BattleCardScript>().onClickImage();
     }
-    private void SelectSpacialAttack()
+    private void SelectSpecialAttack()
     {
         if (IsSelected)
         {
@@ -251,13 +251,13 @@ public class BattleCardScript : MonoBehaviour
                     break;
                 }
             }
-            if (this.gameObject.GetComponent<switchhhhObjectView>() == null)
+            if (this.gameObject.GetComponent<SwitchObjectView>() == null)
             {
-                this.gameObject.AddComponent<switchhhhObjectView>().setObject(spec);
+                this.gameObject.AddComponent<SwitchObjectView>().setObject(spec);
             }
             else
             {
-                this.gameObject.GetComponent<switchhhhObjectView>().setObject(spec);
+                this.gameObject.GetComponent<SwitchObjectView>().setObject(spec);
             }
             GameObject cont = spec.transform.FindChild("Contents").gameObject;
             spec.transform.FindChild("close").gameObject.GetComponent<Button>().onClick.RemoveAllListeners();
@@ -300,22 +300,22 @@ public class BattleCardScript : MonoBehaviour
                                 break;
                         }
                     }
-                    var tmp = tmpNode.AddComponent<tmpSpecialAttack>();
+                    var tmp = tmpNode.AddComponent<SpecialAttackNodeScript>();
                     tmpNode.GetComponent<Button>().onClick.AddListener(() =>
                     {
                         SingletonMonoBehaviour<SoundManager>.Instance.EffectSoundPlay(SoundManager.EffectSound.other);
-                        tmp.clickTest();
+                        tmp.clickNode();
                     });
                     tmp.idx = a.id;
-                    tmp.kep = this.gameObject;
+                    tmp.card = this.gameObject;
                 }
             }
             else
             {
                 foreach (Transform t in cont.transform)
                 {
-                    var tmp = t.GetComponent<tmpSpecialAttack>();
-                    tmp.kep = this.gameObject;
+                    var tmp = t.GetComponent<SpecialAttackNodeScript>();
+                    tmp.card = this.gameObject;
                 }
             }
         }
@@ -348,13 +348,13 @@ public class BattleCardScript : MonoBehaviour
             bbb.GetComponent<Image>().sprite = Array.Find(BattleController.btl.sprite_card, sprite => sprite.name.Equals("num_" + (i + 1)));
         }
     }
-    public class tmpSpecialAttack : MonoBehaviour
+    public class SpecialAttackNodeScript : MonoBehaviour
     {
-        public GameObject kep;
+        public GameObject card;
         public int idx;
-        public void clickTest()
+        public void clickNode()
         {
-            this.kep.GetComponent<BattleCardScript>().spIdx = this.idx;
+            this.card.GetComponent<BattleCardScript>().spIdx = this.idx;
             BattleController.btl.IsDoing = true;
             if (this.transform.parent.parent.name.Contains("Area"))
             {

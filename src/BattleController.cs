@@ -150,7 +150,7 @@ public class BattleController : MonoBehaviour {
 		if (btl.endLast) {return;}
 		btl.endLast = true;
 		SingletonMonoBehaviour<SoundManager>.Instance.EffectSoundPlay(SoundManager.EffectSound.exe);
-		StartCoroutine(whitewhite(obj));
+		StartCoroutine(whiteOut(obj));
 	}
 	public void Init(){
 		try{
@@ -198,7 +198,7 @@ public class BattleController : MonoBehaviour {
 		StartCoroutine(MainManager.Instance.stopNowLoading(0));
 		(statusArea.transform.FindChildEx("start").gameObject).SetActiveEx(true);
 	}
-	private IEnumerator whitewhite(GameObject obj){
+	private IEnumerator whiteOut(GameObject obj){
 		Color color = obj.GetComponent<Image>().color;
 		for(int n=9;n>=0;n--){
 			color = obj.GetComponent<Image>().color;
@@ -251,7 +251,7 @@ public class BattleController : MonoBehaviour {
 			
 			int cost = GameData.Instance.map[this.currentEnemy.map.id].cost;
 			GameData.Instance.updateEnergy(-cost);
-			GameData.Instance.SaveSave("体力消費-リタイア-");
+			GameData.Instance.WriteSaveData("体力消費-リタイア-");
 			return ;
 		});
 		msg.no.onClick.AddListener(()=> {
@@ -341,7 +341,7 @@ public class BattleController : MonoBehaviour {
 		if (win) {
 			SingletonMonoBehaviour<GameData>.Instance.updateClearMap(currentEnemy.map.id);
 		}
-		SingletonMonoBehaviour<GameData>.Instance.SaveSave("戦闘終了 + 体力消費");
+		SingletonMonoBehaviour<GameData>.Instance.WriteSaveData("戦闘終了 + 体力消費");
 
 		resultArea.SetActive(true);
 		scr.show(money,exp,item_get,point,getSpecialCard);
@@ -424,17 +424,17 @@ public class BattleController : MonoBehaviour {
 			var scrPly = obj.GetComponent<BattleCardScript>();
 			
 			if(scrPly.owner == "p"){//レベルを再計算
-				scrPly.culcLevel = p_actor.level + p_actor.plus();
+				scrPly.calcLevel = p_actor.level + p_actor.plus();
 			}else{
-				scrPly.culcLevel = e_actor.level + e_actor.plus();
+				scrPly.calcLevel = e_actor.level + e_actor.plus();
 			}
 		}
 		foreach (var obj in ene2){
 			var scrEne = obj.GetComponent<BattleCardScript>();
 			if(scrEne.owner == "p"){//レベルを再計算
-				scrEne.culcLevel = p_actor.level + p_actor.plus();
+				scrEne.calcLevel = p_actor.level + p_actor.plus();
 			}else{
-				scrEne.culcLevel = e_actor.level + e_actor.plus();
+				scrEne.calcLevel = e_actor.level + e_actor.plus();
 			}
 		}
 		foreach (var eObj in ene) {
@@ -471,11 +471,11 @@ public class BattleController : MonoBehaviour {
 		var atk = attacker.GetComponent<BattleCardScript>();
 		var dfe = defender.GetComponent<BattleCardScript>();
 		if(atk.owner == "p"){//レベルを再計算
-			atk.culcLevel = p_actor.level + p_actor.plus();
-			dfe.culcLevel = e_actor.level + e_actor.plus();
+			atk.calcLevel = p_actor.level + p_actor.plus();
+			dfe.calcLevel = e_actor.level + e_actor.plus();
 		}else{
-			atk.culcLevel = e_actor.level + e_actor.plus();
-			dfe.culcLevel = p_actor.level + p_actor.plus();
+			atk.calcLevel = e_actor.level + e_actor.plus();
+			dfe.calcLevel = p_actor.level + p_actor.plus();
 		}
 		Actor atkActor = (atk.owner == "p") ? p_actor : e_actor;
 		Actor dfeActor = (dfe.owner == "p") ? p_actor : e_actor;
@@ -493,24 +493,24 @@ public class BattleController : MonoBehaviour {
 		atkActor.shield_flg = false;
 
 		if(dfe.CardNumber == 2){//ガード
-			gLevel = dfe.culcLevel + (dfe.LeftTopNum / 2);
+			gLevel = dfe.calcLevel + (dfe.LeftTopNum / 2);
 			dfeActor.shield_flg = true;
 		}
 		int damage = 0;
 		
 		if(atk.owner == "p"){//プレイヤー側でデバッグ表示
-			("攻撃側レベル" + atk.culcLevel).Log();
-			("防御側レベル" + dfe.culcLevel).Log();
+			("攻撃側レベル" + atk.calcLevel).Log();
+			("防御側レベル" + dfe.calcLevel).Log();
 		}
 		switch(atk.CardNumber){
 			case 1://通常攻撃
-				damage = atk.culcLevel * atk.LeftTopNum;
+				damage = atk.calcLevel * atk.LeftTopNum;
 				damage = damage / gLevel;
 				dfeActor.HitDamage(damage,true);
 				atkActor.AnimationChange(3,0,1);
 			break;
 			case 4://強攻撃[二刀流］
-				damage = (int)(atk.culcLevel * atk.LeftTopNum * 0.75);
+				damage = (int)(atk.calcLevel * atk.LeftTopNum * 0.75);
 				damage = damage / gLevel;
 				atkActor.dbl_attack_flg = true;
 				dfeActor.HitDamage(damage,true);
@@ -520,7 +520,7 @@ public class BattleController : MonoBehaviour {
 				turnDelay = 0.1f;
 			break;
 			case 3://うまぼうおき
-				damage = -1 * (atk.culcLevel * atk.LeftTopNum * 2);
+				damage = -1 * (atk.calcLevel * atk.LeftTopNum * 2);
 				atkActor.hp.refresh(-damage);
 				turnDelay = 2f;
 				atkActor.EffectPlaySet(1);

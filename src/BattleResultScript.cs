@@ -27,7 +27,7 @@ public class BattleResultScript : MonoBehaviour
 	private bool IsTouch;
 	private int orgLevel;
 	private int orgExp;
-	private bool vs_resoult;
+	private bool vs_result;
 	private int getExp;
 	private int getItem;
 	private int getMoney;
@@ -39,7 +39,7 @@ public class BattleResultScript : MonoBehaviour
 	{
 		orgLevel = v;
 		orgExp = e;
-		vs_resoult = vs;
+		vs_result = vs;
 		Init();
 	}
 
@@ -84,7 +84,7 @@ public class BattleResultScript : MonoBehaviour
 		getItem = ii;
 		getBonusCount = bon;
 		getOkunote = okunote ?? new List<int>();
-		if (vs_resoult == false)
+		if (vs_result == false)
 		{
 			lose.SetActive(true);
 		}
@@ -156,7 +156,7 @@ public class BattleResultScript : MonoBehaviour
 		}
 		if (!shown)
 		{
-			if (MainManager.Instance.selectMapId == 47 && vs_resoult == true && SingletonMonoBehaviour<GameData>.Instance.ending == false)
+			if (MainManager.Instance.selectMapId == 47 && vs_result == true && SingletonMonoBehaviour<GameData>.Instance.ending == false)
 			{
 				GameObject ending = Instantiate(Resources.Load("Prefabs/OPED")) as GameObject;
 				ending.GetComponent<MovScript>().Ending();

@@ -17,7 +17,7 @@ public class BattleSpecialCardScript : MonoBehaviour {
 	[SerializeField]
 	private GameObject thisObj;
 
-	public bool IsChoooose;
+	public bool IsChoosing;
 
 	//選択したカード
 	public void exeClickCard(int n) {
@@ -52,11 +52,11 @@ public class BattleSpecialCardScript : MonoBehaviour {
 	}
 
 	//穴埋め
-	public void endend () {
+	public void endChoose () {
 		// Recording the card here is what makes ini grey it out and block it the next time the
 		// panel opens.
 		BattleController.btl.usedSPcard.Add (BattleController.btl.SelectedSpecialCardNo);
-		IsChoooose = false;
+		IsChoosing = false;
 		BattleController.btl.IsDoing = true;
 		thisObj.SetActive (false);
 		BtlSPCard = null;
@@ -107,7 +107,7 @@ public class BattleSpecialCardScript : MonoBehaviour {
 		}
 		}
 
-		endend ();
+		endChoose ();
 	}
 
 	public void OnClickOkunoteBtn () {
@@ -121,7 +121,7 @@ public class BattleSpecialCardScript : MonoBehaviour {
 			return;
 		} else {
 
-			IsChoooose = false;
+			IsChoosing = false;
 			//アクション中　と　何かしら選択されていた場合
 			if (BattleController.btl.IsDoing == false || BattleController.btl.SelectedSpecialCardNo > 0) {
 					return;

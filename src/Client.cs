@@ -381,12 +381,12 @@ public class Client : SingletonMonoBehaviour<Client>
 			list.Add("status",(string)dictionary["status"]);
 			if (dictionary.Contains("data"))
 			{
-				IDictionary hoge = MiniJSON.Json.Deserialize(Decrypt((string)dictionary["data"])) as IDictionary;
-				if (hoge != null)
+				IDictionary payload = MiniJSON.Json.Deserialize(Decrypt((string)dictionary["data"])) as IDictionary;
+				if (payload != null)
 				{
-					foreach (string key in hoge.Keys)
+					foreach (string key in payload.Keys)
 					{
-						list.Add(key, hoge[key]);
+						list.Add(key, payload[key]);
 					}
 				}
 			}
@@ -472,8 +472,8 @@ public class Client : SingletonMonoBehaviour<Client>
 			var encryptor = this.rm.CreateEncryptor(this.rm.Key, this.rm.IV);
 			using (var cryptStream = new CryptoStream(memoryStream, encryptor, CryptoStreamMode.Write))
 			{
-				var planeBytes = Encoding.UTF8.GetBytes(plain);
-				cryptStream.Write(planeBytes, 0, planeBytes.Length);
+				var plainBytes = Encoding.UTF8.GetBytes(plain);
+				cryptStream.Write(plainBytes, 0, plainBytes.Length);
 				cryptStream.FlushFinalBlock();
 				returnBuffer = memoryStream.ToArray();
 			}
@@ -497,8 +497,8 @@ public class Client : SingletonMonoBehaviour<Client>
 
 		using (MemoryStream memoryStream = new MemoryStream(System.Convert.FromBase64String(encrypted)))
 		{
-			var desecryptor = this.rm.CreateDecryptor(this.rm.Key, this.rm.IV);
-			using (var cryptStream = new CryptoStream(memoryStream, desecryptor, CryptoStreamMode.Read))
+			var decryptor = this.rm.CreateDecryptor(this.rm.Key, this.rm.IV);
+			using (var cryptStream = new CryptoStream(memoryStream, decryptor, CryptoStreamMode.Read))
 			{			
 				using (StreamReader sreader = new StreamReader(cryptStream))
 				{

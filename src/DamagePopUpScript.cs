@@ -24,7 +24,7 @@ public class DamagePopUpScript : MonoBehaviour {
 		int cnt = damege.ToString ().Length;
 
 		Transform tm_tr = this.transform;
-		instanssss (cnt);
+		instantiateDigits (cnt);
 
 		Vector3 pos = tm_tr.localPosition;
 		// "p" puts the number on the right at x=120; anything else puts it on the left at -120.
@@ -52,7 +52,7 @@ public class DamagePopUpScript : MonoBehaviour {
 
 	}
 
-	void instanssss(int cnt) {
+	void instantiateDigits(int cnt) {
 		for (int i = 0; i < cnt; i++) {
 			MainManager.Instance.InstantiateGameObject (damegePrefab, this.transform);
 		}

@@ -98,7 +98,7 @@ public class Define
 	/* Setting_Status ここまで */
 
 	/* Setting_PlayerChar ここから */
-	public const string ENEMMY_MARK       = "e";
+	public const string ENEMY_MARK       = "e";
 	public const string PLAYER_MARK       = "p";
 	public const string HP_MARK           = "hp";
 	public const string MP_MARK           = "mp";

@@ -18,11 +18,11 @@ public class GacyaMainScript : MonoBehaviour
 
 	private bool IsTouch = false;
 
-	private string mgs_text = string.Empty;
+	private string msg_text = string.Empty;
 
 	
 	public void keepHissatsuName(string s){
-		mgs_text = s;
+		msg_text = s;
 	}
 
 
@@ -40,7 +40,7 @@ public class GacyaMainScript : MonoBehaviour
 		//二重タップ防止処理初期化
 		IsTouch = true;
 		
-		mgs_text = string.Empty;
+		msg_text = string.Empty;
 		
 	}
 	
@@ -77,7 +77,7 @@ public class GacyaMainScript : MonoBehaviour
 		
 		SingletonMonoBehaviour<SoundManager>.Instance.SubSoundPlay(SoundManager.EffectSound.rare);
 		
-		tmpMPS.txt.text = this.mgs_text;
+		tmpMPS.txt.text = this.msg_text;
 		
 		tmpMPS.ok.onClick.AddListener( () =>
         {

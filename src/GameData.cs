@@ -65,7 +65,7 @@ public class GameData : SingletonMonoBehaviour<GameData> {
 		}
 		level = LoadLevelStatus();
 		splevel = LoadSpecialAttackLevel();
-		user = LoadLoad();
+		user = ReadSaveData();
 		specialcard = LoadSpecialCard();
 		map = LoadMap();
 		enemy = LoadEnemy();
@@ -285,7 +285,7 @@ public class GameData : SingletonMonoBehaviour<GameData> {
 	/// <summary>
 	/// JSON読み込み
 	/// </summary>
-	private SaveData LoadLoad() {
+	private SaveData ReadSaveData() {
 		SaveData tmp = GetComponent<JSONs>().Read<SaveData>(SavefName);
 		
 		if (tmp == null) {
@@ -300,7 +300,7 @@ public class GameData : SingletonMonoBehaviour<GameData> {
 	/// <summary>
 	/// JSON書き込み
 	/// </summary>
-	public void SaveSave (string s = "") {
+	public void WriteSaveData (string s = "") {
 		if (IsSave) {
 			stringExtensions.Log("【保存】" + s);
 			GetComponent<JSONs>().Write<SaveData>(user, SavefName);
@@ -353,7 +353,7 @@ public class GameData : SingletonMonoBehaviour<GameData> {
 		set {
 			if (map[47].IsClear) {
 				user.g1.ed = value;
-				SaveSave();
+				WriteSaveData();
 			}
 		}
 	}
@@ -429,18 +429,18 @@ public class GameData : SingletonMonoBehaviour<GameData> {
 				SingletonMonoBehaviour<GameData>.Instance.updateSPLevel(Hissatsu.id);
 				str = name + " " + Hissatsu.name + "のレベルが上がりました";
 			} else {
-				SingletonMonoBehaviour<GameData>.Instance.addNewHissatu(Hissatsu.id);
+				SingletonMonoBehaviour<GameData>.Instance.addNewHissatsu(Hissatsu.id);
 				str = name + " " + Hissatsu.name + "を取得しました";
 			}
 			
-			SaveSave();
+			WriteSaveData();
 			
 			keepGacyaGetNum = 0;
 
 			return str;
 		}
 	
-	public void addNewHissatu(int idx) {
+	public void addNewHissatsu(int idx) {
 		
 		var target = playerHissatsuAll[idx];
 		

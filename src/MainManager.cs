@@ -39,7 +39,7 @@ public class MainManager : SingletonMonoBehaviour<MainManager>
 	public AudioClip normalSound;
 	public AudioClip battleSound;
 
-	public bool first_chek;
+	public bool first_check;
 	/*UI*/
 	public MenuController ctrlMenu()
 	{
@@ -163,10 +163,10 @@ public class MainManager : SingletonMonoBehaviour<MainManager>
 		}
 
 		/*初回のみ*/
-		if(!first_chek && num != 1)
+		if(!first_check && num != 1)
 		{
 			NewsPanel.GetComponent<NewsController>().Init();
-			first_chek = true;
+			first_check = true;
 		}
 
 		switch(num)

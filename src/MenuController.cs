@@ -43,7 +43,7 @@ public class MenuController : MonoBehaviour
 		}
 	}
 		
-	public void swiUpdaaaa(bool b){
+	public void switchUpdate(bool b){
 		this.IsStart = b; 
 	}
 

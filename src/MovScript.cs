@@ -83,7 +83,7 @@ public class MovScript : MonoBehaviour {
     tokyo.SetActive(false);
   }
 
-  public void Opning(){
+  public void Opening(){
     storyClickCount = 0;
     storyType = "op";
     Pattern = createOpeningPattern();
@@ -101,17 +101,17 @@ public class MovScript : MonoBehaviour {
   }
 
   public void OnClickStoryClickCount(){
-    // Clicks before Opning or Ending has built a pattern are ignored.
+    // Clicks before Opening or Ending has built a pattern are ignored.
     if(Pattern == null)return;
     SoundManager.Instance.EffectSoundPlay(SoundManager.EffectSound.other);
     exeClickStoryClickCount();
   }
 
   public void exeClickStoryClickCount(){
-    // Past the last step, set first_chek, set ending only for the ending scene, and destroy this
+    // Past the last step, set first_check, set ending only for the ending scene, and destroy this
     // object after 0.5 s. Clicks during that delay take this same path again.
     if(Pattern.Count <= storyClickCount){
-      MainManager.Instance.first_chek = true;
+      MainManager.Instance.first_check = true;
       if(storyType == "ed"){
         GameData.Instance.ending = true;
       }

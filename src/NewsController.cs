@@ -46,7 +46,7 @@ public class NewsController : MonoBehaviour
 			break;
 		case "news" :
 			current_box = "present";
-			SingletonMonoBehaviour<Client>.Instance.getPresent (getPresentAAA);
+			SingletonMonoBehaviour<Client>.Instance.getPresent (showPresent);
 			break;
 		default :
 			this.gameObject.SetActive (false);
@@ -77,7 +77,7 @@ public class NewsController : MonoBehaviour
 		}
 	}
 
-	void getPresentAAA (IDictionary response){
+	void showPresent (IDictionary response){
 		if ((string)response ["status"] == "OK") {
 
 
@@ -102,7 +102,7 @@ public class NewsController : MonoBehaviour
 					SingletonMonoBehaviour<GameData> .Instance.updateReturnGameMoney (num);
 				}
 				// 表示
-				SingletonMonoBehaviour<GameData> .Instance.SaveSave ();
+				SingletonMonoBehaviour<GameData> .Instance.WriteSaveData ();
 				presentObject.SetActive (true);
 				presentText.text = txt;
 

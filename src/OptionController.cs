@@ -187,7 +187,7 @@ public class OptionController : MonoBehaviour
 		}
 		msg.ok.onClick.AddListener(() => {msg.OnClickOkeyBtn();});
 		//Save
-		SingletonMonoBehaviour<GameData> .Instance.SaveSave ();
+		SingletonMonoBehaviour<GameData> .Instance.WriteSaveData ();
 		ipt.text = string.Empty;
 	}
 
@@ -198,7 +198,7 @@ public class OptionController : MonoBehaviour
 			EnterSendCode (ipt);
 			realMoneyGranted = false;
 			SingletonMonoBehaviour<MainManager>.Instance.resetUserStatus ();
-			SingletonMonoBehaviour<GameData>.Instance.SaveSave();
+			SingletonMonoBehaviour<GameData>.Instance.WriteSaveData();
 		}
 	}
 }

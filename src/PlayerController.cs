@@ -17,7 +17,7 @@ public class PlayerController : MonoBehaviour {
 	private int selectedPlayerIdx;	//viewInfoImage(次に押された必殺技)する時に使う必殺技と選手のインデックス
 	private int selectedAttackIdx;
 
-	private GameData.Player selctPlayer;				//選手情報
+	private GameData.Player selectedPlayer;				//選手情報
 	private Sprite[] hissatsu_sprite;					//必殺技の画像{リストはResourcesのSprite/player_hissatsu　の中に入っている}
 
 
@@ -82,9 +82,9 @@ public class PlayerController : MonoBehaviour {
 	private void switchingPlayer(int selectIdx)
 	{
 		// 選手情報を選手Idxに基づいて,所属する必殺技とその情報を入手する
-		this.selctPlayer = GameData.Instance.player[selectIdx];
-        MainManager.Instance.selectPlayerId = this.selctPlayer.id;
-        this.ActorTitle_text.GetComponent<Text>().text = this.selctPlayer.name;
+		this.selectedPlayer = GameData.Instance.player[selectIdx];
+        MainManager.Instance.selectPlayerId = this.selectedPlayer.id;
+        this.ActorTitle_text.GetComponent<Text>().text = this.selectedPlayer.name;
 
         //コンテンツList初期化
         GameObject listCo = this.ListBox.transform.FindChildEx("Contents").gameObject;
@@ -97,7 +97,7 @@ public class PlayerController : MonoBehaviour {
 
 
         // 選手id で GameData/player/sp の　使用に基づいて必殺技の情報をもたせる
-        foreach (var s in this.selctPlayer.sp.Values)
+        foreach (var s in this.selectedPlayer.sp.Values)
 		{
 			if (!s.IsUse)
 			{
@@ -159,7 +159,7 @@ public class PlayerController : MonoBehaviour {
 	// 選手の必殺技情報のセッティングリストクリックでキック/レベルアップボタンの消費おひねりと必殺技の画像をセット
 	public void viewInfoImage(int num)
 	{
-		GameData.SpecialAttack sp = GameData.Instance.player[this.selctPlayer.id].sp[num];//押された選手の必殺技を格納
+		GameData.SpecialAttack sp = GameData.Instance.player[this.selectedPlayer.id].sp[num];//押された選手の必殺技を格納
 		this.selectedAttackIdx = sp.id;
 		this.selectedPlayerIdx = sp.actor;
 		GameData.SpecialAttackLevel lv = (from aaa in GameData.Instance.splevel.Values
@@ -175,7 +175,7 @@ public class PlayerController : MonoBehaviour {
         //選手の必殺技画像をセット
         this.ActorImage.GetComponent<Image>().sprite = Array.Find(this.hissatsu_sprite, delegate(Sprite sprite)
 		{
-			return sprite.name.Equals(this.selctPlayer.imagename + "_" + sp.action);  //選手の名前+選手の必殺技のヘッダ名のヒット画像したもの
+			return sprite.name.Equals(this.selectedPlayer.imagename + "_" + sp.action);  //選手の名前+選手の必殺技のヘッダ名のヒット画像したもの
 		});
 	}
 
@@ -189,7 +189,7 @@ public class PlayerController : MonoBehaviour {
 		}
 
 		// GameDataのメンバー変数spプロパティと一致する　SpecialAttackのインスタンス　を格納する。
-		GameData.SpecialAttack sp = GameData.Instance.player[this.selctPlayer.id].sp[this.selectedAttackIdx];
+		GameData.SpecialAttack sp = GameData.Instance.player[this.selectedPlayer.id].sp[this.selectedAttackIdx];
 
 		//GameDataのメンバー変数spプロパティにおいて、splevelのtypeメソッドがspメソッドと一致する　={現在のspインスタンスの一致するもののみをのみをもつSpecialAttackクラスの中身ひとまとめをインスタンス化){
 		GameData.SpecialAttackLevel lv = (from aaa in GameData.Instance.splevel.Values where aaa.type == sp.type where aaa.level == sp.level select aaa).FirstOrDefault();
@@ -227,7 +227,7 @@ public class PlayerController : MonoBehaviour {
 			GameData.Instance.updateReturnGameMoney(-lv.nextMoney);
 			GameData.Instance.updateSPLevel(this.selectedAttackIdx);
 			MainManager.Instance.switchingPanel(-4);
-			GameData.Instance.SaveSave();
+			GameData.Instance.WriteSaveData();
 		});
 	}
 

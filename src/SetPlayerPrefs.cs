@@ -28,7 +28,7 @@ public class SetPlayerPrefs : MonoBehaviour
     int v2 = (int)SetObj_2.GetComponent<Slider>().value;
     PlayerPrefs.SetInt("MUSIC",v1);
     PlayerPrefs.SetInt("SOUNDS_EFFECT",v2);
-    SoundManager.Instance.new_settngVolume();
+    SoundManager.Instance.new_settingVolume();
   }
 
 	void OnEnable()
@@ -70,7 +70,7 @@ public class SetPlayerPrefs : MonoBehaviour
       PlayerPrefs.Save();
     }
     
-    SoundManager.Instance.new_settngVolume();
+    SoundManager.Instance.new_settingVolume();
 	}
 
 	void OnDisable()

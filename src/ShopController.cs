@@ -235,7 +235,7 @@ public class ShopController : MonoBehaviour
 
 		scr.yes.onClick.AddListener(() =>
 		{
-			MainManager.Instance.ctrlMenu().swiUpdaaaa(false);
+			MainManager.Instance.ctrlMenu().switchUpdate(false);
 			Client.Instance.setRealmoneyUpdate(-1, exeFullKaihukuSuccess, "Kaihuku");
 		});
 	}
@@ -250,9 +250,9 @@ public class ShopController : MonoBehaviour
 		{
 			GameData.Instance.updateEnergyFullKaihuku();
 			MainManager.Instance.resetUserStatus();
-			GameData.Instance.SaveSave();
+			GameData.Instance.WriteSaveData();
 		}
-		MainManager.Instance.ctrlMenu().swiUpdaaaa(true);
+		MainManager.Instance.ctrlMenu().switchUpdate(true);
 	}
 
 	/// <summary>
@@ -343,7 +343,7 @@ public class ShopController : MonoBehaviour
 		if ((string)response["status"] == "OK")
 		{
 			MainManager.Instance.resetUserStatus();
-			GameData.Instance.SaveSave();
+			GameData.Instance.WriteSaveData();
 		}
 		else
 		{

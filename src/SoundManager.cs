@@ -35,7 +35,7 @@ public class SoundManager : SingletonMonoBehaviour<SoundManager>
 	public float highPitchRange = 1.05f;
 
 	private float effect_volume = 1f;//effect音量
-	private float musicc_volume = 1f;//music音量
+	private float music_volume = 1f;//music音量
 
 
 	void Awake()
@@ -52,7 +52,7 @@ public class SoundManager : SingletonMonoBehaviour<SoundManager>
 	private void settingVolume()
 	{
 		//音量			
-		this.musicSource.volume = this.musicc_volume;
+		this.musicSource.volume = this.music_volume;
 		this.efxSource.volume = this.effect_volume;
 		this.submusicSource.volume = this.effect_volume;
 		
@@ -73,7 +73,7 @@ public class SoundManager : SingletonMonoBehaviour<SoundManager>
 		if (PlayerPrefs.HasKey("MUSIC"))
 		{
 			volume = PlayerPrefs.GetInt("MUSIC");
-			this.musicc_volume = volume / 100f;
+			this.music_volume = volume / 100f;
 		}
 
 		if (PlayerPrefs.HasKey("SOUNDS_EFFECT"))
@@ -88,7 +88,7 @@ public class SoundManager : SingletonMonoBehaviour<SoundManager>
     /// <summary>
     /// BGMなどの音量変更を反映させます
     /// </summary>
-    public void new_settngVolume()
+    public void new_settingVolume()
     {
         //読みこむ
         LoadSoundsSetting();

@@ -53,12 +53,12 @@ public class StartController : MonoBehaviour {
 	private void exeClickPanelTo(){
 		// ユーザ情報が無い時は新規作成フォームを出す
 		if(GameData.Instance.user_status < 0){
-			// When first_chek is set, a tap with no user data does nothing at all.
-			if(!MainManager.Instance.first_chek){
+			// When first_check is set, a tap with no user data does nothing at all.
+			if(!MainManager.Instance.first_check){
 				StartCoroutine(MainManager.Instance.setNowLoading(3f));
 				GameObject op = (Instantiate(Resources.Load("Prefabs/OPED")) as GameObject);
 				new_panel_.SetActive(true);
-				op.GetComponent<MovScript>().Opning();
+				op.GetComponent<MovScript>().Opening();
 			}
 		}else{
 			MainManager.Instance.switchingPanel(3);
@@ -102,7 +102,7 @@ public class StartController : MonoBehaviour {
 			GameData.Instance.userid = ud;
 			GameData.Instance.username = (string)response["user_name"];
 			GameData.Instance.user_status = 1;
-			GameData.Instance.SaveSave();
+			GameData.Instance.WriteSaveData();
 
 			// Clears again so only the new id and hash remain. Save writes them to disk now.
 			PlayerPrefs.DeleteAll();
@@ -110,7 +110,7 @@ public class StartController : MonoBehaviour {
 			PlayerPrefs.SetString("login_hash", (string)response["login_hash"]);
 			PlayerPrefs.Save();
 			
-			MainManager.Instance.first_chek = false;
+			MainManager.Instance.first_check = false;
 			MainManager.Instance.switchingPanel(3);
 		}
 	}

@@ -199,7 +199,7 @@ public class BattleTests
 			var fighters = new[] { BattleController.p_actor, BattleController.e_actor };
 			Assert.All(fighters, a => Assert.Equal((2f, 2f), (a.ssroot.RateTimeAnimation, a.ssefct.RateTimeAnimation)));
 			Assert.Equal(Color.white, play.Find(Battle + "buttons/speed").GetComponent<Image>().color);
-			Play.Data.SaveSave();
+			Play.Data.WriteSaveData();
 			play.Return();
 			Assert.Equal(2, Play.Data.switchSpeed());
 			StartBattle(play, 2);

@@ -29,8 +29,8 @@ public class DataTests
 			data.updateReturnGameMoney(300);
 			data.updateClearMap(1);
 			data.updateGetItem(1);
-			data.addNewHissatu(2);
-			data.SaveSave();
+			data.addNewHissatsu(2);
+			data.WriteSaveData();
 			play.Restart();
 			data = Play.Data;
 			Assert.Equal(1, data.user_status);
@@ -55,7 +55,7 @@ public class DataTests
 			Assert.Equal(0, data.updateGetItem(5));
 			data.updateClearMap(3);
 			data.updateClearMap(3);
-			data.SaveSave();
+			data.WriteSaveData();
 			play.Restart();
 			Assert.True(Play.Data.map[3].IsClear);
 			Assert.True(Play.Data.collectionitem[5].IsHas);

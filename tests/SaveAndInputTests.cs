@@ -23,7 +23,7 @@ public class SaveAndInputTests
 		using (var play = new Play())
 		{
 			Play.Data.updateReturnGameMoney(1234);
-			Play.Data.SaveSave();
+			Play.Data.WriteSaveData();
 			string file = File.ReadAllText(Path.Combine(play.save, "origindata.txt"));
 			Assert.DoesNotContain("gameMoney", file);
 			var read = Object.FindObjectOfType<JSONs>().Read<GameData.SaveData>("origindata");

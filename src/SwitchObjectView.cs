@@ -1,13 +1,13 @@
 using UnityEngine;
 
-public class switchhhhObjectView : MonoBehaviour {
+public class SwitchObjectView : MonoBehaviour {
     GameObject targetObject;
 
-    public void setObject(GameObject aaa)
+    public void setObject(GameObject target)
     {
-        targetObject = aaa;
+        targetObject = target;
     }
-    public void removObject()
+    public void removeObject()
     {
         targetObject = null;
     }
