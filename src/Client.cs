@@ -16,7 +16,7 @@ public class Client : SingletonMonoBehaviour<Client>
 
 	/// <summary>
 	/// サーバー通信用Delegate
-	/// Json文字列Deciderで作成した辞書をCallback(aCallback)で使用する
+	/// Json文字列からMiniJSONで作成した辞書をCallback(aCallback)で使用する
 	/// </summary>
 	/// <param name="response">array of Dictionary</param>
 	public delegate void Receiver(IDictionary response);
@@ -168,9 +168,9 @@ public class Client : SingletonMonoBehaviour<Client>
 	{
 		var randomBytes = new byte[16];
 		new RNGCryptoServiceProvider().GetBytes(randomBytes);
-		var requestv = System.Text.Encoding.UTF8.GetBytes(	SystemInfo.deviceUniqueIdentifier + ToHexString(randomBytes) );
+		var hashSource = System.Text.Encoding.UTF8.GetBytes(	SystemInfo.deviceUniqueIdentifier + ToHexString(randomBytes) );
 		MD5CryptoServiceProvider md5 = new MD5CryptoServiceProvider();
-		byte[] returnValue = md5.ComputeHash(requestv);
+		byte[] returnValue = md5.ComputeHash(hashSource);
 		string ret = string.Empty;
 		for(int i=0; i<returnValue.Length; i++)
 		{
@@ -375,10 +375,10 @@ public class Client : SingletonMonoBehaviour<Client>
 	{ 
 		IDictionary dictionary =MiniJSON.Json.Deserialize(x) as Dictionary<string, object>;
 			
-		IDictionary list = new Dictionary<string, object>();
+		IDictionary response = new Dictionary<string, object>();
 		if (dictionary.Contains("status"))
 		{
-			list.Add("status",(string)dictionary["status"]);
+			response.Add("status",(string)dictionary["status"]);
 			if (dictionary.Contains("data"))
 			{
 				IDictionary payload = MiniJSON.Json.Deserialize(Decrypt((string)dictionary["data"])) as IDictionary;
@@ -386,16 +386,16 @@ public class Client : SingletonMonoBehaviour<Client>
 				{
 					foreach (string key in payload.Keys)
 					{
-						list.Add(key, payload[key]);
+						response.Add(key, payload[key]);
 					}
 				}
 			}
 		}else{
-			list.Add("status","NG");
+			response.Add("status","NG");
 		}
 		
 		Handheld.StopActivityIndicator();
-		receiver(list);
+		receiver(response);
 	}
 	
 	private void ErrorSendServer(Exception ex)

@@ -107,10 +107,10 @@ public class GameData : SingletonMonoBehaviour<GameData> {
 			rewa_grp1    = (int)x.Element("reward_grp1"),
 			rewa_grp2    = (int)x.Element("reward_grp2"),
 			rewa_grp3    = (int)x.Element("reward_grp3"),
-			IsHas    = user.spcard.Any(bbb => bbb.id == (int)x.Element("id"))
+			IsHas    = user.spcard.Any(saved => saved.id == (int)x.Element("id"))
 		};
 
-		return query.ToDictionary(aaa => aaa.id);
+		return query.ToDictionary(entry => entry.id);
 	}
 
 
@@ -127,13 +127,13 @@ public class GameData : SingletonMonoBehaviour<GameData> {
 			if (item.Value.level > 0) {
 
 				allSP[item.Key].levelVal =
-					splevel.Where(bbb => bbb.Value.type == item.Value.type)
-						.Where(bbb => bbb.Value.level == item.Value.level)
+					splevel.Where(pair => pair.Value.type == item.Value.type)
+						.Where(pair => pair.Value.level == item.Value.level)
 							.FirstOrDefault().Value.val;
 
 				allSP[item.Key].levelTurn =
-					splevel.Where(bbb => bbb.Value.type == item.Value.type)
-						.Where(bbb => bbb.Value.level == item.Value.level)
+					splevel.Where(pair => pair.Value.type == item.Value.type)
+						.Where(pair => pair.Value.level == item.Value.level)
 							.FirstOrDefault().Value.turn;
 			}
 			allSP[item.Key].costmp = (int)(allSP[item.Key].costmp * (SingletonMonoBehaviour<GameData>.Instance.playerLevel * 0.5));
@@ -145,11 +145,11 @@ public class GameData : SingletonMonoBehaviour<GameData> {
 			name    = x.Element("name").Value,
 			imagename    = x.Element("imagename").Value,
 			explanation    = x.Element("explanation").Value,
-			sp = allSP.Values.Where(bbb => bbb.actor == (int)x.Element("id")).ToDictionary(sp => sp.id),
-			IsUse = user.player.Any(bbb => bbb.id == (int)x.Element("id"))
+			sp = allSP.Values.Where(sp => sp.actor == (int)x.Element("id")).ToDictionary(sp => sp.id),
+			IsUse = user.player.Any(saved => saved.id == (int)x.Element("id"))
 		};
 		
-		return query.ToDictionary(aaa => aaa.id);
+		return query.ToDictionary(entry => entry.id);
 	}
 	
 	private Dictionary<int, SpecialAttack> LoadSpecialAttack(string fn) {
@@ -169,11 +169,11 @@ public class GameData : SingletonMonoBehaviour<GameData> {
 			valu    = (int)x.Element("valu"),
 			gacya    = (int)x.Element("gacya"),
 			turn    = (int)x.Element("turn"),
-			IsUse    = user.specialattack.Any(bbb => bbb.id == (int)x.Element("id")),
-			level    = user.specialattack.Any(bbb => bbb.id == (int)x.Element("id"))   ?    user.specialattack.FirstOrDefault(ccc => ccc.id == (int)x.Element("id")).level    :    0
+			IsUse    = user.specialattack.Any(saved => saved.id == (int)x.Element("id")),
+			level    = user.specialattack.Any(saved => saved.id == (int)x.Element("id"))   ?    user.specialattack.FirstOrDefault(saved => saved.id == (int)x.Element("id")).level    :    0
 		};
 		
-		return query.ToDictionary(aaa => aaa.id);
+		return query.ToDictionary(entry => entry.id);
 	}
 	
 	
@@ -192,7 +192,7 @@ public class GameData : SingletonMonoBehaviour<GameData> {
 			nextMoney    = (int)x.Element("nextMoney")
 		};
 
-		return query.ToDictionary(aaa => aaa.id);
+		return query.ToDictionary(entry => entry.id);
 	}
 	
 	
@@ -219,10 +219,10 @@ public class GameData : SingletonMonoBehaviour<GameData> {
 			drop      = (float)x.Element("drop"),
 			drop_exp      = (int)x.Element("exp"),
 			drop_money      = (int)x.Element("money"),
-			sp = allSP.Values.Where(bbb => bbb.actor == (int)x.Element("id")).ToDictionary(sp => sp.id)
+			sp = allSP.Values.Where(sp => sp.actor == (int)x.Element("id")).ToDictionary(sp => sp.id)
 		};
 
-		return query.ToDictionary(aaa => aaa.id);
+		return query.ToDictionary(entry => entry.id);
 	}
 	
 	private Dictionary<int, LevelStatus> LoadLevelStatus() {
@@ -240,7 +240,7 @@ public class GameData : SingletonMonoBehaviour<GameData> {
 			total_exp = (int)x.Element("exp_total")
 		};
 
-		return query.ToDictionary(aaa => aaa.level);
+		return query.ToDictionary(entry => entry.level);
 	}
 	
 	private Dictionary<int, Map> LoadMap() {
@@ -256,10 +256,10 @@ public class GameData : SingletonMonoBehaviour<GameData> {
 				name    = x.Element("name").Value,
 				bg = (int)x.Element("bg"),
 				area_grp = (int)x.Element("area_group"),
-				IsClear    = user.g1.map.Any(bbb => bbb.id == (int)x.Element("id"))
+				IsClear    = user.g1.map.Any(saved => saved.id == (int)x.Element("id"))
 		};
 		
-		return query.ToDictionary(aaa => aaa.id);
+		return query.ToDictionary(entry => entry.id);
 	}
 	
 	private Dictionary<int, CollectionItem> LoadCollectionItem() {
@@ -272,10 +272,10 @@ public class GameData : SingletonMonoBehaviour<GameData> {
 				id = (int)x.Element("id"),
 				name    = x.Element("name").Value,
 				explanation    = x.Element("explanation").Value,
-				IsHas    = user.g1.itemcollection.Any(bbb => bbb.id == (int)x.Element("id"))
+				IsHas    = user.g1.itemcollection.Any(saved => saved.id == (int)x.Element("id"))
 		};
 		
-		return query.ToDictionary(aaa => aaa.id);
+		return query.ToDictionary(entry => entry.id);
 	}
 
 
@@ -351,7 +351,7 @@ public class GameData : SingletonMonoBehaviour<GameData> {
 			return user.g1.ed;
 		}
 		set {
-			if (map[47].IsClear) {
+			if (map[Define.LAST_MAP_NO].IsClear) {
 				user.g1.ed = value;
 				WriteSaveData();
 			}
@@ -359,7 +359,7 @@ public class GameData : SingletonMonoBehaviour<GameData> {
 	}
 
 	public void setSpeedLow() {
-		user.animationSpeed = 1;
+		user.animationSpeed = Define.BATTLE_SPEED_LOW;
 	}
 
 	public int switchSpeed(bool up = false) {
@@ -367,10 +367,9 @@ public class GameData : SingletonMonoBehaviour<GameData> {
 			return user.animationSpeed;
 		}
 
-		int sw = user.animationSpeed;
-		switch(sw) {
-		case 1: user.animationSpeed = 2; break;
-		default: user.animationSpeed = 1; break;
+		switch(user.animationSpeed) {
+		case Define.BATTLE_SPEED_LOW: user.animationSpeed = Define.BATTLE_SPEED_HIGH; break;
+		default: user.animationSpeed = Define.BATTLE_SPEED_LOW; break;
 		}
 		return user.animationSpeed;
 	}
@@ -378,43 +377,43 @@ public class GameData : SingletonMonoBehaviour<GameData> {
 	public int rtnGetHissatsuId_Player(bool saveIs = false) {
 
 		SpecialAttack Hissatsu = null;
-		int Ranking = 0;
+		int hissatsuId = 0;
 
 		while (Hissatsu == null) {
 			if (NonUse.Count >= SingletonMonoBehaviour<GameData>.Instance.playerHissatsuAll.Count) {
 					break;
 			}
 
-			var ite = SingletonMonoBehaviour<GameData>.Instance.playerHissatsuAll.Where(aaa => aaa.Value.gacya >= UnityEngine.Random.Range(1,100)).Select(bbb => bbb.Value.id).ToList();
+			var candidateIds = SingletonMonoBehaviour<GameData>.Instance.playerHissatsuAll.Where(pair => pair.Value.gacya >= UnityEngine.Random.Range(1,100)).Select(pair => pair.Value.id).ToList();
 
-			Ranking = ite[UnityEngine.Random.Range(0, ite.Count)];
+			hissatsuId = candidateIds[UnityEngine.Random.Range(0, candidateIds.Count)];
 
-			if (NonUse.Any(aaa => aaa == Ranking)) {
+			if (NonUse.Any(id => id == hissatsuId)) {
 				continue;
 			}
 
-			Hissatsu = SingletonMonoBehaviour<GameData>.Instance.playerHissatsuAll[Ranking];
+			Hissatsu = SingletonMonoBehaviour<GameData>.Instance.playerHissatsuAll[hissatsuId];
 			if (Hissatsu.IsUse) {
 				var next = SingletonMonoBehaviour<GameData>.Instance.splevel.Values
-					.Where(aaa => aaa.type == Hissatsu.type)
-						.Where(aaa => aaa.level == Hissatsu.level)
+					.Where(spl => spl.type == Hissatsu.type)
+						.Where(spl => spl.level == Hissatsu.level)
 							.FirstOrDefault();
 				if (next.nextMoney == 0) {
-					NonUse.Add(Ranking);
+					NonUse.Add(hissatsuId);
 					Hissatsu = null;
 				}
 			}
 		}
 		if (Hissatsu == null) {
-			Ranking = 0;
+			hissatsuId = 0;
 		}
 
 		if (saveIs) {
 			keepGacyaGetNum = 0;
 		} else {
-			keepGacyaGetNum = Ranking;
+			keepGacyaGetNum = hissatsuId;
 		}
-		return Ranking;
+		return hissatsuId;
 
 	}
 
@@ -477,7 +476,7 @@ public class GameData : SingletonMonoBehaviour<GameData> {
 	public void ExpCalculation(int getval) {
 		var val = getval + playerExp;
 		var copy_lv = playerLevel;
-		while (level.Keys.Any(aaa => aaa > copy_lv)) {
+		while (level.Keys.Any(lv => lv > copy_lv)) {
 
 			var need = level[copy_lv + 1].need_exp;
 			if (need > val) {
@@ -543,8 +542,8 @@ public class GameData : SingletonMonoBehaviour<GameData> {
 		}
 		collectionitem[num].IsHas = true;
 
-		if (user.g1.itemcollection.Any(aaa => aaa.id == num)) {
-			user.g1.itemcollection.FirstOrDefault(aaa => aaa.id == num).day = DateTime.Now;
+		if (user.g1.itemcollection.Any(saved => saved.id == num)) {
+			user.g1.itemcollection.FirstOrDefault(saved => saved.id == num).day = DateTime.Now;
 		} else {
 			user.g1.itemcollection.Add(new UserItemCollection{id = num, day = DateTime.Now});
 		}
@@ -559,9 +558,9 @@ public class GameData : SingletonMonoBehaviour<GameData> {
 		}
 		map[num].IsClear = true;
 
-		if (user.g1.map.Any(aaa => aaa.id == num)) {
-			user.g1.map.FirstOrDefault(aaa => aaa.id == num).clear = true;
-			user.g1.map.FirstOrDefault(aaa => aaa.id == num).day = DateTime.Now;
+		if (user.g1.map.Any(saved => saved.id == num)) {
+			user.g1.map.FirstOrDefault(saved => saved.id == num).clear = true;
+			user.g1.map.FirstOrDefault(saved => saved.id == num).day = DateTime.Now;
 		} else {
 			user.g1.map.Add(new UserMap{id = num, clear = true, day = DateTime.Now});
 		}
@@ -695,7 +694,7 @@ public class GameData : SingletonMonoBehaviour<GameData> {
 
 		public SaveData() {
 			this.id = 0;
-			this.animationSpeed = 1;
+			this.animationSpeed = Define.BATTLE_SPEED_LOW;
 			this.realMoney = 0;
 			this.gameMoney = 0;
 			this.getOriginalCode = new List<int>();

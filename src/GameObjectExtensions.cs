@@ -40,7 +40,7 @@ public static class gameobjectExtensions
     /// <summary>
     /// Toggles the Button without touching the Image colour.
     /// </summary>
-    public static void ButtonButtonIs(this GameObject obj, bool b)
+    public static void ButtonEnabledIs(this GameObject obj, bool b)
     {
         if (obj == null)
             return;

@@ -44,7 +44,7 @@ public class JSONs : MonoBehaviour{
 			return null;
 		}
 		string jsonString;
-		T reData;
+		T data;
 
 		try{
 			jsonString = File.ReadAllText(fileName, Encoding.UTF8);
@@ -52,11 +52,11 @@ public class JSONs : MonoBehaviour{
 			/*Decryption*/
 			jsonString = Encryption.DecryptString(jsonString);
 
-			reData = JsonReader.Deserialize<T>(jsonString);
+			data = JsonReader.Deserialize<T>(jsonString);
 		}catch(System.Exception){
 			"savedataあるらしいけど取得できず".Log();
-			reData = null;
+			data = null;
 		}
-		return reData;
+		return data;
 	}
 }

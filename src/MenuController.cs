@@ -21,14 +21,14 @@ public class MenuController : MonoBehaviour
 	{
 		if (IsStart) {
 			if (SingletonMonoBehaviour<GameData>.Instance.playerEnergy < SingletonMonoBehaviour<GameData>.Instance.level [SingletonMonoBehaviour<GameData>.Instance.playerLevel].energy) {
-                System.TimeSpan to_future_time = SingletonMonoBehaviour<GameData>.Instance.lastTime.Add(new TimeSpan(0, 0, 300)) - DateTime.Now;
+                System.TimeSpan to_future_time = SingletonMonoBehaviour<GameData>.Instance.lastTime.Add(new TimeSpan(0, 0, Define.RECOVERY_TIME_SEC)) - DateTime.Now;
                 if (to_future_time.TotalSeconds >= 0)
                 {
                     userinfo.transform.FindChild("energy_time").GetComponent<Text>().text = "あと" + new System.DateTime (0).Add(to_future_time).ToString("mm:ss");
                 }
                 if (to_future_time.TotalSeconds <= 0)
                 {
-                    int num = (int)(to_future_time.TotalSeconds / 300);
+                    int num = (int)(to_future_time.TotalSeconds / Define.RECOVERY_TIME_SEC);
                     if (num == 1)
                     {
                         calc(1, true);
@@ -53,27 +53,27 @@ public class MenuController : MonoBehaviour
 
 	#region ボタンアクション
 	public void OnClickMap() {
-		SingletonMonoBehaviour<MainManager>.Instance.switchingPanel (3);
+		SingletonMonoBehaviour<MainManager>.Instance.switchingPanel (Define.MAP____PANEL);
 		SingletonMonoBehaviour<SoundManager>.Instance.EffectSoundPlay(SoundManager.EffectSound.footer);
 	}
 
 	public void OnClickPlayer() {
-		SingletonMonoBehaviour<MainManager>.Instance.switchingPanel (4);
+		SingletonMonoBehaviour<MainManager>.Instance.switchingPanel (Define.PLAYER_PANEL);
 		SingletonMonoBehaviour<SoundManager>.Instance.EffectSoundPlay(SoundManager.EffectSound.footer);
 	}
 
 	public void OnClickItem() {
-		SingletonMonoBehaviour<MainManager>.Instance.switchingPanel (5);
+		SingletonMonoBehaviour<MainManager>.Instance.switchingPanel (Define.ITEM___PANEL);
 		SingletonMonoBehaviour<SoundManager>.Instance.EffectSoundPlay(SoundManager.EffectSound.footer);
 	}
 
 	public void OnClickShop() {
-		SingletonMonoBehaviour<MainManager>.Instance.switchingPanel (7);
+		SingletonMonoBehaviour<MainManager>.Instance.switchingPanel (Define.SHOP___PANEL);
 		SingletonMonoBehaviour<SoundManager>.Instance.EffectSoundPlay(SoundManager.EffectSound.footer);
 	}
 
 	public void OnClickOption() {
-		SingletonMonoBehaviour<MainManager>.Instance.switchingPanel (8);
+		SingletonMonoBehaviour<MainManager>.Instance.switchingPanel (Define.OPTION_PANEL);
 		SingletonMonoBehaviour<SoundManager>.Instance.EffectSoundPlay(SoundManager.EffectSound.footer);
 	}
 
@@ -90,14 +90,13 @@ public class MenuController : MonoBehaviour
 			// Updateした時間
 			DateTime after_time = DateTime.Now;
 			TimeSpan to_future_time = after_time - SingletonMonoBehaviour<GameData>.Instance.lastTime;
-			calc((int)(to_future_time.TotalSeconds / 300), false);
+			calc((int)(to_future_time.TotalSeconds / Define.RECOVERY_TIME_SEC), false);
 		}
 
 		int nextLevel = SingletonMonoBehaviour<GameData>.Instance.playerLevel + 1;
 	
 		foreach (Transform obj in userinfo.transform) {
-			string g = obj.gameObject.name;
-			switch(g){
+			switch(obj.gameObject.name){
 
 			case "name" :
 				obj.gameObject.GetComponent<Text>().text = SingletonMonoBehaviour<GameData>.Instance.username;
@@ -105,7 +104,7 @@ public class MenuController : MonoBehaviour
 
 			case "level" :
 				string lvl = string.Empty;
-				if (!SingletonMonoBehaviour<GameData>.Instance.level.Keys.Any (aaa => aaa == nextLevel)) {
+				if (!SingletonMonoBehaviour<GameData>.Instance.level.Keys.Any (lv => lv == nextLevel)) {
 					lvl = "/max";
 				}
 				obj.gameObject.GetComponent<Text>().text = "レベル" + 
@@ -128,7 +127,7 @@ public class MenuController : MonoBehaviour
 				break;
 
 			case "header_bar_exp" :
-				if (SingletonMonoBehaviour<GameData>.Instance.level.Keys.Any (aaa => aaa == nextLevel)) {
+				if (SingletonMonoBehaviour<GameData>.Instance.level.Keys.Any (lv => lv == nextLevel)) {
 					obj.gameObject.GetComponent<Slider>().maxValue = SingletonMonoBehaviour<GameData>.Instance.level[nextLevel].need_exp;
 					obj.gameObject.GetComponent<Slider>().value = SingletonMonoBehaviour<GameData>.Instance.updateReturnExp(0);
 				} else {
@@ -147,18 +146,18 @@ public class MenuController : MonoBehaviour
 		IsStart = true; 
 	}
 
-	void calc(int val = 0,bool tme=true){
+	void calc(int val = 0,bool fromNow=true){
 
 		int num = SingletonMonoBehaviour<GameData>.Instance.playerEnergy + val;
 		int lvmax = SingletonMonoBehaviour<GameData>.Instance.level [SingletonMonoBehaviour<GameData>.Instance.playerLevel].energy;
 		DateTime? dt;
-		if (tme) {
+		if (fromNow) {
 			dt = DateTime.Now;
 		} else {
-			dt = SingletonMonoBehaviour<GameData>.Instance.lastTime.Add (new TimeSpan (0, 0, 300 * val));
+			dt = SingletonMonoBehaviour<GameData>.Instance.lastTime.Add (new TimeSpan (0, 0, Define.RECOVERY_TIME_SEC * val));
 		}
-		int sss = lvmax >= num ? val : lvmax; 
-		SingletonMonoBehaviour<GameData>.Instance.updateEnergy (sss, dt);
+		int gain = lvmax >= num ? val : lvmax; 
+		SingletonMonoBehaviour<GameData>.Instance.updateEnergy (gain, dt);
 	}
 	#endregion
 }

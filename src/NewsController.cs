@@ -65,7 +65,7 @@ public class NewsController : MonoBehaviour
 				newsText.gameObject.SetActiveEx (true);
 				newsText.text = (string)response ["txt"];
 			}
-		} else if (SingletonMonoBehaviour<MainManager>.Instance.SelectedPanel == 8) {
+		} else if (SingletonMonoBehaviour<MainManager>.Instance.SelectedPanel == Define.OPTION_PANEL) {
 			MessagePanelScript msg = SingletonMonoBehaviour<MainManager>.Instance.scrMsgP ().GetComponent<MessagePanelScript> ();
 			msg.Init (false, false, true);
 			msg.txt.text = "表示できるお知らせはありません";

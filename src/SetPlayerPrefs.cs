@@ -12,12 +12,12 @@ public class SetPlayerPrefs : MonoBehaviour
   private GameObject SetObj_1 = null;
   [SerializeField]
   private GameObject SetObj_2 = null;
-  private int n_1 = 0;
-  private int n_2 = 0;
+  private int loadedMusic = 0;
+  private int loadedEffect = 0;
 
   void Init(){
-    n_1 = 0;
-    n_2 = 0;
+    loadedMusic = 0;
+    loadedEffect = 0;
   }
 
   /// <summary>
@@ -48,10 +48,10 @@ public class SetPlayerPrefs : MonoBehaviour
 	void LoadSoundsSetting()
 	{
     // Both volumes default to 100 when nothing is saved.
-    n_1 = PlayerPrefs.GetInt("MUSIC", 100);
-    n_2 = PlayerPrefs.GetInt("SOUNDS_EFFECT", 100);
-    SetObj_1.GetComponent<Slider>().value = n_1;
-    SetObj_2.GetComponent<Slider>().value = n_2;
+    loadedMusic = PlayerPrefs.GetInt("MUSIC", 100);
+    loadedEffect = PlayerPrefs.GetInt("SOUNDS_EFFECT", 100);
+    SetObj_1.GetComponent<Slider>().value = loadedMusic;
+    SetObj_2.GetComponent<Slider>().value = loadedEffect;
 	}
 
 
@@ -65,7 +65,7 @@ public class SetPlayerPrefs : MonoBehaviour
     PlayerPrefs.SetInt("MUSIC",v1);
     PlayerPrefs.SetInt("SOUNDS_EFFECT",v2);
     // Writes to disk only when a value differs from what was loaded on enable.
-    if(n_1 != v1 || n_2 != v2){
+    if(loadedMusic != v1 || loadedEffect != v2){
       ("**[save]**" + v1 + "==" + v2).Log();
       PlayerPrefs.Save();
     }

@@ -133,9 +133,9 @@ public class ShopController : MonoBehaviour
 		{
 			string str = "----";
 
-			if (infoProductItem.Any(aaa => aaa.Value.prdID == t.name))
+			if (infoProductItem.Any(pair => pair.Value.prdID == t.name))
 			{
-				str = infoProductItem.Values.FirstOrDefault(aaa => aaa.prdID == t.name).cost;
+				str = infoProductItem.Values.FirstOrDefault(item => item.prdID == t.name).cost;
 			}
 			else//リストにないものはボタン無効
 			{

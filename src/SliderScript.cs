@@ -33,11 +33,11 @@ public class SliderScript : MonoBehaviour{
     int sign = (org > v_kekka)?-1:1;
     float sa = org - v_kekka;
     sa = (sa < 0)?sa*-1:sa;
-    float calc2 = (sa/10f);
-    calc2 = (calc2 < 1)?1f:calc2;
+    float step = (sa/10f);
+    step = (step < 1)?1f:step;
 
     while(org != v_kekka){
-      org += (int)(sign * calc2);
+      org += (int)(sign * step);
       if(sign < 0 && org < v_kekka){break;}
       if(sign > 0 && org > v_kekka){break;}
       t.gameObject.GetComponent<Slider>().value = org;

@@ -101,8 +101,8 @@ public class SoundManager : SingletonMonoBehaviour<SoundManager>
     /// <summary>
     /// SEを再生する
     /// </summary>
-    /// <param name="num"> 操作する：</param>
-    public void EffectSoundPlay(EffectSound num)
+    /// <param name="sound"> 操作する：</param>
+    public void EffectSoundPlay(EffectSound sound)
     {
         if (this.efxSource.volume == 0f)
         {
@@ -110,7 +110,7 @@ public class SoundManager : SingletonMonoBehaviour<SoundManager>
         }
 
         //SEに種類を割り当て
-        this.efxSource.clip = this.effectSounds[(int)num];
+        this.efxSource.clip = this.effectSounds[(int)sound];
         this.efxSource.Play();
     }
 
@@ -118,8 +118,8 @@ public class SoundManager : SingletonMonoBehaviour<SoundManager>
     /// <summary>
     /// サブ音源でSEを再生する
     /// </summary>
-    /// <param name="num"> 操作する：</param>
-    public void SubSoundPlay(EffectSound num)
+    /// <param name="sound"> 操作する：</param>
+    public void SubSoundPlay(EffectSound sound)
     {
         if (this.efxSource.volume == 0f)
         {
@@ -127,7 +127,7 @@ public class SoundManager : SingletonMonoBehaviour<SoundManager>
         }
 
         //SEに種類を割り当て
-        this.submusicSource.clip = this.effectSounds[(int)num];
+        this.submusicSource.clip = this.effectSounds[(int)sound];
         this.submusicSource.Play();
     }
     	//BGMを再生する

@@ -61,7 +61,7 @@ public class StartController : MonoBehaviour {
 				op.GetComponent<MovScript>().Opening();
 			}
 		}else{
-			MainManager.Instance.switchingPanel(3);
+			MainManager.Instance.switchingPanel(Define.MAP____PANEL);
 		}
 		// IsTouch is still true here, so the timer only runs again after Init.
 		timer = 0;
@@ -71,13 +71,13 @@ public class StartController : MonoBehaviour {
 		SoundManager.Instance.EffectSoundPlay(SoundManager.EffectSound.exe);
 		string s = ipt.text;
 		// なまえのばりでーしょん
-		bool vf = true;
+		bool isValid = true;
 		// Names that are empty or contain a full-width space are refused. Ordinary spaces pass.
-		if(s == string.Empty){ vf = false; }
-		if(s.Contains("　")){ vf = false; }
+		if(s == string.Empty){ isValid = false; }
+		if(s.Contains("　")){ isValid = false; }
 		
 		// バリデーションエラーならメッセージパネルを出す
-		if(!vf){
+		if(!isValid){
 			MessagePanelScript msg = MainManager.Instance.scrMsgP().GetComponent<MessagePanelScript>();
 			msg.Init(false,false,true);
 			msg.txt.text = "有効な名前を入力してください";
@@ -98,20 +98,20 @@ public class StartController : MonoBehaviour {
 		// Any other status leaves the player on the name form with no message. Convert.ToInt32
 		// throws if user_id is not numeric.
 		if((string)response["status"] == "OK"){
-			int ud = Convert.ToInt32((string)response["user_id"]);
-			GameData.Instance.userid = ud;
+			int userId = Convert.ToInt32((string)response["user_id"]);
+			GameData.Instance.userid = userId;
 			GameData.Instance.username = (string)response["user_name"];
 			GameData.Instance.user_status = 1;
 			GameData.Instance.WriteSaveData();
 
 			// Clears again so only the new id and hash remain. Save writes them to disk now.
 			PlayerPrefs.DeleteAll();
-			PlayerPrefs.SetString("user_id", ud.ToString());
+			PlayerPrefs.SetString("user_id", userId.ToString());
 			PlayerPrefs.SetString("login_hash", (string)response["login_hash"]);
 			PlayerPrefs.Save();
 			
 			MainManager.Instance.first_check = false;
-			MainManager.Instance.switchingPanel(3);
+			MainManager.Instance.switchingPanel(Define.MAP____PANEL);
 		}
 	}
 	
