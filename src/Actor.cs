@@ -38,7 +38,7 @@ public class Actor : MonoBehaviour{
 	
 	// こそあど
 	private Transform t;
-	private Transform e;
+	private Transform effectRoot;
 	
 	// 上側か下側か
 	private string own;
@@ -55,22 +55,22 @@ public class Actor : MonoBehaviour{
     }
     
     // 初期化
-    public void Init(int idx, int l, int h, int m, string o){
+    public void Init(int idx, int lv, int maxHp, int maxMp, string owner){
 		// hp starts full and mp starts at 0, because the State max setter does this.
 		_idx = idx;
-		own = o;
-		_level = l;
-		hp = new State("hp", h, own);
-		mp = new State("mp", m, own);
+		own = owner;
+		_level = lv;
+		hp = new State("hp", maxHp, own);
+		mp = new State("mp", maxMp, own);
 		
 		// エフェクト部分初期化
 		efectInit();
 		// アクターつくる
-		e = MainManager.Instance.InstantiateGameObject(
+		effectRoot = MainManager.Instance.InstantiateGameObject(
 			(Resources.Load("Prefabs/effect_Control") as GameObject), t).transform;
 		// Player-side effects are mirrored, and z = -10 places them in front of the fighter.
-		if(own == "p"){ e.Rotate(0, 180, 0); }
-		Vector3 ef = e.localPosition; ef.z = -10; e.localPosition = ef;
+		if(own == "p"){ effectRoot.Rotate(0, 180, 0); }
+		Vector3 ef = effectRoot.localPosition; ef.z = -10; effectRoot.localPosition = ef;
     }
     
     void Update(){
@@ -197,19 +197,19 @@ public class Actor : MonoBehaviour{
 			if(first_frame_no < FrameNoKeyData){ return; }
 			// ステータスをtry
 			if(hitDamage > 0){
-				float dem = 0;
+				float cutRate = 0;
 				if(efe_type == "def" && efe_flg){
-					dem = efe_val;
+					cutRate = efe_val;
 				}
 				// ターン制効果がDEF（全守り）ならを加味
-				if(turn_efe_type == "def"){ dem += turn_efe_val; }
+				if(turn_efe_type == "def"){ cutRate += turn_efe_val; }
 				
-				("" + hitDamage + " > " + efe_val + "--" + turn_efe_val + " = " + dem).Log();
+				("" + hitDamage + " > " + efe_val + "--" + turn_efe_val + " = " + cutRate).Log();
 				// Both percentages add up. Example: 200 damage with def 30 and turn def 20 gives
 				// 0.5, so 100 is dealt. A total above 100 would go negative, so it is clamped to
 				// 0.
-				dem /= 100;
-				hitDamage -= (int)(hitDamage * dem);
+				cutRate /= 100;
+				hitDamage -= (int)(hitDamage * cutRate);
 				(hitDamage + " .. ").Log();
 				if(hitDamage < 0){ hitDamage = 0; }
 				GameObject ob = MainManager.Instance.InstantiateGameObject(
@@ -239,12 +239,12 @@ public class Actor : MonoBehaviour{
 	
 	private void SetScriptSpriteStudioPartsEffect(){
 		// エフェクトが未生成なら何もしない
-		if(null == e) return;
+		if(null == effectRoot) return;
 		
-		int iCount = e.childCount;
+		int iCount = effectRoot.childCount;
 		Transform trp = null;
 		for (int i = 0; i < iCount; ++i) {
-			trp = e.GetChild(i);
+			trp = effectRoot.GetChild(i);
 			ssefct = trp.gameObject.GetComponent<Script_SpriteStudio_PartsRoot>();
 		}
 		
@@ -322,8 +322,8 @@ public class Actor : MonoBehaviour{
 		{
 			kind = k;
 			own = o;
-			string wis = (own == "e")? "header_bar_": "footer_bar_" ;
-			slider_object = MainManager.Instance.ctrlBtl().statusArea.transform.FindChild(wis + kind).gameObject;
+			string barPrefix = (own == "e")? "header_bar_": "footer_bar_" ;
+			slider_object = MainManager.Instance.ctrlBtl().statusArea.transform.FindChild(barPrefix + kind).gameObject;
 			max = m;
 		}
 		

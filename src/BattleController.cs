@@ -45,8 +45,8 @@ public class BattleController : MonoBehaviour {
 			}
 			set {
 				button_turn_start.ButtonActivateSwitchIs(value);
-				var abc = GameData.Instance.specialcard.Any(aaa => aaa.Value.IsHas == true);
-				if (abc) {//特殊カード残数あり
+				var hasSpecialCard = GameData.Instance.specialcard.Any(pair => pair.Value.IsHas == true);
+				if (hasSpecialCard) {//特殊カード残数あり
 					if (SelectedSpecialCardNo > 0) {
 						button_okunote.ButtonActivateSwitchIs(false);
 					} else {
@@ -179,17 +179,17 @@ public class BattleController : MonoBehaviour {
 			settingCard("p",true);
 			btl.turnstart();
 			//残留してるものがあれば削除しておく
-			var n1 = specialAttackArea.transform.FindChild("Contents").gameObject;
-			if(n1){
-				foreach(Transform n2 in n1.transform){
-					Destroy(n2.gameObject);
+			var contents = specialAttackArea.transform.FindChild("Contents").gameObject;
+			if(contents){
+				foreach(Transform child in contents.transform){
+					Destroy(child.gameObject);
 				}
 			}
 			StartCoroutine(stopLoading());
 		}catch(Exception e){
 			nowloading.SetActive(false);
 			StartCoroutine(MainManager.Instance.stopNowLoading(0));
-			MainManager.Instance.switchingPanel(3);
+			MainManager.Instance.switchingPanel(Define.MAP____PANEL);
 			string.Concat("BattleStartError--",e.Message).Log();
 		}
 	}
@@ -236,7 +236,7 @@ public class BattleController : MonoBehaviour {
 	}
 	public void btnOKtoMenu(GameObject obj){
 		obj.SetActive(false);
-		MainManager.Instance.switchingPanel(2);//メニューに戻る
+		MainManager.Instance.switchingPanel(Define.MENU___PANEL);//メニューに戻る
 	}
 	private void exeOnClickRetireBtn(){
 		MessagePanelScript msg;
@@ -247,7 +247,7 @@ public class BattleController : MonoBehaviour {
 		p_actor.ssroot.AnimationPause(true);
 		msg.yes.onClick.AddListener(() => { 
 			btl = null;
-			MainManager.Instance.switchingPanel(3);
+			MainManager.Instance.switchingPanel(Define.MAP____PANEL);
 			
 			int cost = GameData.Instance.map[this.currentEnemy.map.id].cost;
 			GameData.Instance.updateEnergy(-cost);
@@ -266,39 +266,39 @@ public class BattleController : MonoBehaviour {
 	/// <param name="target">Target.</param>
 	/// <param name="all">If set to <c>true</c> all.</param>
 	private void settingCard(string target,bool all=false){
-		Transform child;
+		Transform area;
 		if(target == "e"){
-			child = enemyCardArea.transform;
+			area = enemyCardArea.transform;
  		}else{
-			child = playerCardArea.transform;
+			area = playerCardArea.transform;
  		}
-		int max = child.childCount;
+		int max = area.childCount;
 		if(!all){
 			var lst = new List<GameObject>();
 			//非選択カードを優先
-			foreach(Transform cld in child.transform){
+			foreach(Transform cld in area){
 				if(!cld.GetComponent<BattleCardScript>().IsSelected){
 					lst.Add(cld.gameObject);				
 				}
 			}
 			//選択カードを後に入れる
-			foreach(Transform cld in child.transform){
+			foreach(Transform cld in area){
 				if(cld.GetComponent<BattleCardScript>().IsSelected){
 					lst.Add(cld.gameObject);				
 				}
 			}
 			for(int n=0;n<lst.Count;n++){
-				lst[n].transform.SetParent(child.transform);
+				lst[n].transform.SetParent(area);
 			}
 		}
 
 		for (int i = 0; i < max; i++) {
-			var scr = child.GetChild(i).GetComponent<BattleCardScript>();
+			var scr = area.GetChild(i).GetComponent<BattleCardScript>();
 			if (all || scr.IsSelected){
 				scr.Init();
 				var image = scr.transform.FindChild("Image");
 				if (target == "e") {//エネミー側なら数字を見えなくする
-					foreach (Transform childs in image.transform) {
+					foreach (Transform childs in image) {
 						childs.gameObject.SetActive(false);
 					}									
 				}
@@ -359,7 +359,7 @@ public class BattleController : MonoBehaviour {
 	/// <returns>The okunote card.</returns>
 	private List<int> checkOkunoteCard(){
 		var rtn = new List<int>();
-		var cards = GameData.Instance.specialcard.Values.Where(aaa => !aaa.IsHas).ToList();
+		var cards = GameData.Instance.specialcard.Values.Where(card => !card.IsHas).ToList();
 
 		foreach (var card in cards){
 			var isNeed = false;
@@ -379,10 +379,10 @@ public class BattleController : MonoBehaviour {
 		}
 		return rtn;
 	}
-	private bool checkGroup(int mapIdx){
-		var mapId = GameData.Instance.map.Where(aaa => aaa.Value.area_grp == mapIdx).Select(aaa => aaa.Key).ToList();
-		foreach (var maps in mapId) {
-			if (!GameData.Instance.collectionitem[maps].IsHas) {
+	private bool checkGroup(int areaGroup){
+		var mapIds = GameData.Instance.map.Where(pair => pair.Value.area_grp == areaGroup).Select(pair => pair.Key).ToList();
+		foreach (var mapId in mapIds) {
+			if (!GameData.Instance.collectionitem[mapId].IsHas) {
 				return false;
 			}
 		}
@@ -418,9 +418,7 @@ public class BattleController : MonoBehaviour {
 	private Actor ActionActor;
 	
 	private IEnumerator turnBattleProc(List<GameObject> ply,List<GameObject> ene) {
-		var ply2 = ply;
-		var ene2 = ene;
-		foreach (var obj in ply2){
+		foreach (var obj in ply){
 			var scrPly = obj.GetComponent<BattleCardScript>();
 			
 			if(scrPly.owner == "p"){//レベルを再計算
@@ -429,7 +427,7 @@ public class BattleController : MonoBehaviour {
 				scrPly.calcLevel = e_actor.level + e_actor.plus();
 			}
 		}
-		foreach (var obj in ene2){
+		foreach (var obj in ene){
 			var scrEne = obj.GetComponent<BattleCardScript>();
 			if(scrEne.owner == "p"){//レベルを再計算
 				scrEne.calcLevel = p_actor.level + p_actor.plus();
@@ -441,7 +439,7 @@ public class BattleController : MonoBehaviour {
 			if(e_actor.hp.val <= 0 || p_actor.hp.val <= 0){ break; }
 			ActionActor = FlgInit(e_actor);
 			eObj.GetComponent<BattleCardScript>().switchView();
-			turnBattleAction(eObj,ply2[ene.IndexOf(eObj)]);
+			turnBattleAction(eObj,ply[ene.IndexOf(eObj)]);
 
 			yield return new WaitForSeconds (turnDelay);
 			while(turnDelay == 0f && !ActionActor.AnimeFinishFlg){ yield return null; }
@@ -449,10 +447,10 @@ public class BattleController : MonoBehaviour {
 		if(this.currentEnemy.id == 5){
 			yield return new WaitForSeconds (2f);
 		}
-		foreach (var pObj in ply2) {
+		foreach (var pObj in ply) {
 			if(e_actor.hp.val <= 0 || p_actor.hp.val <= 0){ break; }
 			ActionActor = FlgInit(p_actor);
-			turnBattleAction(pObj,ene2[ply2.IndexOf(pObj)]);
+			turnBattleAction(pObj,ene[ply.IndexOf(pObj)]);
 			yield return new WaitForSeconds (turnDelay);
 			while(turnDelay == 0f && !ActionActor.AnimeFinishFlg){ yield return null; }
 		}
@@ -481,10 +479,10 @@ public class BattleController : MonoBehaviour {
 		Actor dfeActor = (dfe.owner == "p") ? p_actor : e_actor;
 		atkActor.turn_efect_ini();
 		dfeActor.turn_efect_ini();
-		atkActor.ssroot.transform.parent.transform.localPosition = Vector3.zero;
-		dfeActor.ssroot.transform.parent.transform.localPosition = Vector3.zero;
-		atkActor.ssroot.transform.parent.transform.Translate (0, 0, -1);
-		dfeActor.ssroot.transform.parent.transform.Translate (0, 0, 1);
+		atkActor.ssroot.transform.parent.localPosition = Vector3.zero;
+		dfeActor.ssroot.transform.parent.localPosition = Vector3.zero;
+		atkActor.ssroot.transform.parent.Translate (0, 0, -1);
+		dfeActor.ssroot.transform.parent.Translate (0, 0, 1);
 
 		int gLevel = 1;//ガードした場合
 		dfeActor.dbl_attack_flg = false;

@@ -10,7 +10,7 @@ public class BattleSpeedSwitch : MonoBehaviour {
 
 	void OnEnable () {
 		//読み込んだ時点の速度を取得し設定する
-		if (GameData.Instance.switchSpeed () == 2) {
+		if (GameData.Instance.switchSpeed () == Define.BATTLE_SPEED_HIGH) {
 			this.GetComponent <UnityEngine.UI.Image>().color = new Color (1f, 1f, 1f, 1f);
 		} else {
 			this.GetComponent <UnityEngine.UI.Image>().color = new Color (0.5f, 0.5f, 0.5f, 0.9f);
@@ -23,20 +23,20 @@ public class BattleSpeedSwitch : MonoBehaviour {
 
 		SoundManager.Instance.EffectSoundPlay(SoundManager.EffectSound.other);
 		
-		if (GameData.Instance.switchSpeed (true) == 2) {
+		if (GameData.Instance.switchSpeed (true) == Define.BATTLE_SPEED_HIGH) {
 			this.GetComponent <UnityEngine.UI.Image>().color = new Color (1f, 1f, 1f, 1f);
 		} else {
 			this.GetComponent <UnityEngine.UI.Image>().color = new Color (0.5f, 0.5f, 0.5f, 0.9f);
 		}
 
 		//現状の速度取得し反映する
-		int g = GameData.Instance.switchSpeed ();
+		int speed = GameData.Instance.switchSpeed ();
 		// The same speed value goes to both actors' body and effect animations, so all four play
 		// at one rate.
-		BattleController.p_actor.ssroot.RateTimeAnimation = g;
-		BattleController.p_actor.ssefct.RateTimeAnimation = g;
-		BattleController.e_actor.ssroot.RateTimeAnimation = g;
-		BattleController.e_actor.ssefct.RateTimeAnimation = g;
+		BattleController.p_actor.ssroot.RateTimeAnimation = speed;
+		BattleController.p_actor.ssefct.RateTimeAnimation = speed;
+		BattleController.e_actor.ssroot.RateTimeAnimation = speed;
+		BattleController.e_actor.ssefct.RateTimeAnimation = speed;
 	}
 
 }

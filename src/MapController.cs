@@ -81,20 +81,20 @@ public class MapController : MonoBehaviour
         pageInit();
         // FirstOrDefault on the dictionary yields a default pair whose Value is null when every
         // stage is cleared, so m is null only then, and the last stage, 47, is used.
-        GameData.Map m = SingletonMonoBehaviour<GameData>.Instance.map.Where(aaa => !aaa.Value.IsClear).OrderBy(aaa => aaa.Value.id).FirstOrDefault().Value;
+        GameData.Map m = SingletonMonoBehaviour<GameData>.Instance.map.Where(pair => !pair.Value.IsClear).OrderBy(pair => pair.Value.id).FirstOrDefault().Value;
         int id = 0;
         if (m == null)
         {
-            id = 47;
+            id = Define.LAST_MAP_NO;
         }
         else
         {
-            id = SingletonMonoBehaviour<GameData>.Instance.map.Where(aaa => !aaa.Value.IsClear).OrderBy(aaa => aaa.Value.id).FirstOrDefault().Value.id;
+            id = SingletonMonoBehaviour<GameData>.Instance.map.Where(pair => !pair.Value.IsClear).OrderBy(pair => pair.Value.id).FirstOrDefault().Value.id;
         }
 
         if (SingletonMonoBehaviour<MainManager>.Instance.selectMapId > 0)
         {
-            if (SingletonMonoBehaviour<MainManager>.Instance.selectMapId == 47)
+            if (SingletonMonoBehaviour<MainManager>.Instance.selectMapId == Define.LAST_MAP_NO)
             {
                 id = SingletonMonoBehaviour<MainManager>.Instance.selectMapId;
             }
@@ -146,13 +146,13 @@ public class MapController : MonoBehaviour
         //マップオブジェクトの初期化
         for (int i = 0; i < mapSelectArea.transform.childCount; i++)
         {
-            Transform parent = mapSelectArea.transform.GetChild(i).transform;
+            Transform parent = mapSelectArea.transform.GetChild(i);
             for (int j = 0; j < parent.childCount; j++)
             {
                 try
                 {
                     // Only the first MapObjectScript found under each slot is initialized.
-                    foreach(Transform child in parent.GetChild(j).transform)
+                    foreach(Transform child in parent.GetChild(j))
                     {
                         MapObjectScript mapObj = child.gameObject.GetComponent<MapObjectScript>();
                         if (mapObj != null)
@@ -180,7 +180,7 @@ public class MapController : MonoBehaviour
 
         // Left moves to id + 1, so it is enabled only when the current stage is cleared and never
         // on 47. Right moves to id - 1 and stops at 1.
-        if (mapid == 47)
+        if (mapid == Define.LAST_MAP_NO)
         {
             btnArrowLeft.ButtonActivateSwitchIs(false);
         }
@@ -249,7 +249,7 @@ public class MapController : MonoBehaviour
     {
         if (IsMapView)
         {
-            if (SingletonMonoBehaviour<MainManager>.Instance.selectMapId == 47)
+            if (SingletonMonoBehaviour<MainManager>.Instance.selectMapId == Define.LAST_MAP_NO)
             {
                 return;
             }
@@ -337,8 +337,7 @@ public class MapController : MonoBehaviour
         GameData.Enemy infoEnemy = SingletonMonoBehaviour<GameData>.Instance.enemy[infoMap.enemy];
 
 		foreach (Transform child in mapInfotArea.transform) {
-            string childName_t = child.name;
-			switch(childName_t)
+			switch(child.name)
 			{
                 case "map_name":
                     child.GetComponent<Text>().text = infoMap.name;
@@ -381,8 +380,7 @@ public class MapController : MonoBehaviour
 
         foreach (Transform child in playerInfoArea.transform)
         {
-            string childName_t = child.name;
-            switch (childName_t)
+            switch (child.name)
             {
                 case "map_name":
                     child.GetComponent<Text>().text = infoMap.name;
@@ -407,7 +405,7 @@ public class MapController : MonoBehaviour
         exeButton.GetComponent<Button>().onClick.AddListener(() =>
         {
             SingletonMonoBehaviour<SoundManager>.Instance.EffectSoundPlay(SoundManager.EffectSound.other);
-            MessagePanelScript msg = SingletonMonoBehaviour<MainManager>.Instance.scrMsgP().GetComponent<MessagePanelScript>();
+            MessagePanelScript msg = SingletonMonoBehaviour<MainManager>.Instance.scrMsgP();
             // An unset stage or player id shows a notice instead of the confirmation.
             if(SingletonMonoBehaviour<MainManager>.Instance.selectMapId == 0 || SingletonMonoBehaviour<MainManager>.Instance.selectPlayerId == 0)
             {
@@ -447,7 +445,7 @@ public class MapController : MonoBehaviour
         StartCoroutine(SingletonMonoBehaviour<MainManager>.Instance.setNowLoading(30));
         yield return new WaitForSeconds(2);
         SingletonMonoBehaviour<GameData>.Instance.setSpeedLow();
-        SingletonMonoBehaviour<MainManager>.Instance.switchingPanel(6);
+        SingletonMonoBehaviour<MainManager>.Instance.switchingPanel(Define.BATTLE_PANEL);
     }
 
     //マップを選択した処理へ移行
@@ -509,22 +507,22 @@ public class MapController : MonoBehaviour
             return;
         }
         // switchMapSelect receives the slot that holds the stage object.
-        SingletonMonoBehaviour<MainManager>.Instance.switchMapSelect(obj.transform.parent.transform, false);
+        SingletonMonoBehaviour<MainManager>.Instance.switchMapSelect(obj.transform.parent, false);
     }
 
     //マップを移動させる
-    public void MoveMap(Vector2 vv)
+    public void MoveMap(Vector2 target)
     {
         // A zero vector leaves the area where it is.
-        if (vv.x == 0 && vv.y == 0)
+        if (target.x == 0 && target.y == 0)
         {
             return;
         }
         // Both branches add the negated offset, since v3.x - -x equals v3.x + x, so the area moves
-        // by -vv and then 80 up. Example: position (100, 50) and vv (30, 20) give (70, 110).
+        // by -target and then 80 up. Example: position (100, 50) and target (30, 20) give (70, 110).
         Vector3 v3 = mapSelectArea.transform.position;
-        float x = -vv.x;
-        float y = -vv.y;
+        float x = -target.x;
+        float y = -target.y;
         if (v3.x > 0)
         {
             v3.x = v3.x + x;
@@ -551,14 +549,14 @@ public class MapController : MonoBehaviour
         GameObject self = null;
         for (int i = 0; i < mapSelectArea.transform.childCount; i++)
         {
-            Transform parent = mapSelectArea.transform.GetChild(i).transform;
+            Transform parent = mapSelectArea.transform.GetChild(i);
             for (int j = 0; j < parent.childCount; j++)
             {
                 // Looks for a slot named map_N and returns its child of the same name; returns
                 // null when no stage object matches.
                 if (parent.GetChild(j).name == "map_" + num)
                 {
-                    foreach (Transform child in parent.GetChild(j).transform)
+                    foreach (Transform child in parent.GetChild(j))
                     {
                         if (child.name == "map_" + num)
                         {
@@ -581,8 +579,7 @@ public class MapController : MonoBehaviour
         {
             try
             {
-                PlayerObjectScript ob = playerSelectArea.transform.GetChild(i).GetComponent<PlayerObjectScript>();
-                ob.movePosition2(plus);
+                playerSelectArea.transform.GetChild(i).GetComponent<PlayerObjectScript>().movePosition(plus);
             }
             catch (Exception) { }
         }
@@ -596,13 +593,11 @@ public class MapController : MonoBehaviour
         {
             try
             {
-                PlayerObjectScript ob = playerSelectArea.transform.GetChild(i).GetComponent<PlayerObjectScript>();
-                ob.CenterProperties();
+                playerSelectArea.transform.GetChild(i).GetComponent<PlayerObjectScript>().CenterProperties();
             }
             catch (Exception) { }
         }
 
-        int idx = SingletonMonoBehaviour<MainManager>.Instance.selectPlayerId;
-        OpenInfoView(idx);
+        OpenInfoView(SingletonMonoBehaviour<MainManager>.Instance.selectPlayerId);
     }
 }

@@ -9,7 +9,7 @@ public class MapObjectScript : MonoBehaviour {
 	public void selectSet () {
 		//最低一回は呼び出す
 		exeClick ();
-		MainManager.Instance.ctrlMap().MoveMap ((Vector2)this.transform.position);		//オブジェクトのポジションを移動
+		MainManager.Instance.ctrlMap().MoveMap (this.transform.position);		//オブジェクトのポジションを移動
 
 		//選択しているものが画像を変更
 		if (GameData.Instance.map [IdxNumber].IsClear) {

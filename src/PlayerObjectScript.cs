@@ -6,14 +6,14 @@ public class PlayerObjectScript : MonoBehaviour {
   public int IdxNumber = 0;
 
   private int positionNumber = 0;
-  private List<GameObject> poss = new List<GameObject>();
+  private List<GameObject> slots = new List<GameObject>();
 
 	void Awake () {
     // Sibling objects whose name contains "pos" become the slots, in hierarchy order. Index 0 is
     // position 1.
     foreach(Transform t in transform.parent.transform){
       if(t.name.Contains("pos")){
-        poss.Add(t.gameObject);
+        slots.Add(t.gameObject);
       }
     }
     Init();
@@ -28,10 +28,10 @@ public class PlayerObjectScript : MonoBehaviour {
   public void setPosition(int num){
     positionNumber = num;
     // num is 1-based. 0 or a value above the slot count throws.
-    transform.localPosition = poss[positionNumber - 1].transform.localPosition;
+    transform.localPosition = slots[positionNumber - 1].transform.localPosition;
   }
 
-  public void movePosition2(int d = 1){
+  public void movePosition(int d = 1){
     // Wraps within 1..3, e.g. 3 + 1 gives 1 and 1 - 1 gives 3. This needs at least three slots.
     positionNumber += d;
     if(positionNumber < 1){
@@ -40,7 +40,7 @@ public class PlayerObjectScript : MonoBehaviour {
     else if(positionNumber > 3){
       positionNumber = 1;
     }
-    transform.localPosition = poss[positionNumber - 1].transform.localPosition;
+    transform.localPosition = slots[positionNumber - 1].transform.localPosition;
     // Position 1 is the selected slot. It records the id, opens the info view and is drawn white.
     // Other slots are drawn gray.
     if(positionNumber == 1){
