@@ -33,14 +33,14 @@ public class BattleCardScript : MonoBehaviour
             this.gameObject.GetComponent<SwitchObjectView>().removeObject();
         }
         this.gameObject.SetActive(true);
-        Transform tmp = this.transform.FindChild("Image").transform;
-        Vector3 position = tmp.localPosition;
+        Transform image = this.transform.FindChild("Image");
+        Vector3 position = image.localPosition;
         //位置を戻しておく
         if (IsSelected == true)
         {
             if (this.owner == "p")
             {
-                tmp.localPosition = new Vector3(position.x, position.y + (IsSelected == true ? -45 : 45), position.z);
+                image.localPosition = new Vector3(position.x, position.y + (IsSelected == true ? -Define.BATTLECARDS_MOVE_VALUE : Define.BATTLECARDS_MOVE_VALUE), position.z);
             }
         }
         IsSelected = false;
@@ -113,7 +113,6 @@ public class BattleCardScript : MonoBehaviour
 
     public void changeNumber(int num)
     {
-        Transform tmp = this.transform.FindChild("Image").transform;
         LeftTopNum = num;
         RightBottomNum = num;
         this.transform.FindChild("Image").FindChild("LeftTop").gameObject.GetComponent<Text>().text = LeftTopNum.ToString();
@@ -131,8 +130,7 @@ public class BattleCardScript : MonoBehaviour
             }
         }
         CardNumber = val;
-        GameObject tmp = this.transform.FindChild("Image").gameObject;
-        tmp.GetComponent<Image>().sprite = Array.Find(BattleController.btl.sprite_card, sprite => sprite.name.Equals("base_" + CardNumber.ToString()));
+        this.transform.FindChild("Image").gameObject.GetComponent<Image>().sprite = Array.Find(BattleController.btl.sprite_card, sprite => sprite.name.Equals("base_" + CardNumber.ToString()));
     }
 
     private void exeClickImage()
@@ -164,8 +162,7 @@ public class BattleCardScript : MonoBehaviour
         }
         else
         {
-            GameObject tmp = this.gameObject.GetComponent<SwitchObjectView>().rtnObject();
-            if (tmp != null){
+            if (this.gameObject.GetComponent<SwitchObjectView>().rtnObject() != null){
                 if (spIdx == 0)
                 {
                     //クリック時に戻す
@@ -300,52 +297,52 @@ public class BattleCardScript : MonoBehaviour
                                 break;
                         }
                     }
-                    var tmp = tmpNode.AddComponent<SpecialAttackNodeScript>();
+                    var node = tmpNode.AddComponent<SpecialAttackNodeScript>();
                     tmpNode.GetComponent<Button>().onClick.AddListener(() =>
                     {
                         SingletonMonoBehaviour<SoundManager>.Instance.EffectSoundPlay(SoundManager.EffectSound.other);
-                        tmp.clickNode();
+                        node.clickNode();
                     });
-                    tmp.idx = a.id;
-                    tmp.card = this.gameObject;
+                    node.idx = a.id;
+                    node.card = this.gameObject;
                 }
             }
             else
             {
                 foreach (Transform t in cont.transform)
                 {
-                    var tmp = t.GetComponent<SpecialAttackNodeScript>();
-                    tmp.card = this.gameObject;
+                    var node = t.GetComponent<SpecialAttackNodeScript>();
+                    node.card = this.gameObject;
                 }
             }
         }
     }
-    private void clickMove(GameObject kinkyu = null)
+    private void clickMove(GameObject otherCard = null)
     {
-        GameObject tmp;
-        if (kinkyu != null)
+        GameObject image;
+        if (otherCard != null)
         {
-            tmp = kinkyu.transform.FindChild("Image").gameObject;
+            image = otherCard.transform.FindChild("Image").gameObject;
         }
         else
         {
-            tmp = this.transform.FindChild("Image").gameObject;
+            image = this.transform.FindChild("Image").gameObject;
         }
-        Vector3 position = tmp.transform.localPosition;
-        tmp.transform.localPosition = new Vector3(position.x, position.y + (IsSelected == true ? -45 : 45), position.z);
+        Vector3 position = image.transform.localPosition;
+        image.transform.localPosition = new Vector3(position.x, position.y + (IsSelected == true ? -Define.BATTLECARDS_MOVE_VALUE : Define.BATTLECARDS_MOVE_VALUE), position.z);
         this.switchIsSelected();
-        if (IsSelected == true && BattleController.btl.orderList.Any(aaa => aaa == this.transform.gameObject) == false)
+        if (IsSelected == true && BattleController.btl.orderList.Any(card => card == this.gameObject) == false)
         {
-            BattleController.btl.orderList.Add(this.transform.gameObject);
+            BattleController.btl.orderList.Add(this.gameObject);
         }
-        else if (IsSelected == false && BattleController.btl.orderList.Any(aaa => aaa == this.transform.gameObject) == true)
+        else if (IsSelected == false && BattleController.btl.orderList.Any(card => card == this.gameObject) == true)
         {
-            BattleController.btl.orderList.Remove(this.transform.gameObject);
+            BattleController.btl.orderList.Remove(this.gameObject);
         }
         for (int i = 0; i < BattleController.btl.orderList.Count; i++)
         {
-            GameObject bbb = BattleController.btl.orderList[i].transform.FindChild("no").gameObject;
-            bbb.GetComponent<Image>().sprite = Array.Find(BattleController.btl.sprite_card, sprite => sprite.name.Equals("num_" + (i + 1)));
+            GameObject orderNo = BattleController.btl.orderList[i].transform.FindChild("no").gameObject;
+            orderNo.GetComponent<Image>().sprite = Array.Find(BattleController.btl.sprite_card, sprite => sprite.name.Equals("num_" + (i + 1)));
         }
     }
     public class SpecialAttackNodeScript : MonoBehaviour

@@ -35,9 +35,9 @@ public class BattleResultScript : MonoBehaviour
 	private List<int> getOkunote;
 	private int showstatus;
 
-	public void SetData(bool vs, int v, int e)
+	public void SetData(bool vs, int level, int e)
 	{
-		orgLevel = v;
+		orgLevel = level;
 		orgExp = e;
 		vs_result = vs;
 		Init();
@@ -77,11 +77,11 @@ public class BattleResultScript : MonoBehaviour
 		showstatus = 0;
 	}
 
-	public void show(int m, int e, int ii = 0, int bon = 0, List<int> okunote = null)
+	public void show(int m, int e, int item = 0, int bon = 0, List<int> okunote = null)
 	{
 		getExp = e;
 		getMoney = m;
-		getItem = ii;
+		getItem = item;
 		getBonusCount = bon;
 		getOkunote = okunote ?? new List<int>();
 		if (vs_result == false)
@@ -156,12 +156,12 @@ public class BattleResultScript : MonoBehaviour
 		}
 		if (!shown)
 		{
-			if (MainManager.Instance.selectMapId == 47 && vs_result == true && SingletonMonoBehaviour<GameData>.Instance.ending == false)
+			if (MainManager.Instance.selectMapId == Define.LAST_MAP_NO && vs_result == true && SingletonMonoBehaviour<GameData>.Instance.ending == false)
 			{
 				GameObject ending = Instantiate(Resources.Load("Prefabs/OPED")) as GameObject;
 				ending.GetComponent<MovScript>().Ending();
 			}
-			SingletonMonoBehaviour<MainManager>.Instance.switchingPanel(3);
+			SingletonMonoBehaviour<MainManager>.Instance.switchingPanel(Define.MAP____PANEL);
 		}
 
 		yield return new WaitForSeconds(1.0f);
@@ -179,29 +179,29 @@ public class BattleResultScript : MonoBehaviour
 	private void itemBox()
 	{
 		boxItem.SetActive(true);
-		string name = SingletonMonoBehaviour<GameData>.Instance.enemy.Values.FirstOrDefault(aaa => aaa.drop_item == getItem).map.name;
-		boxItem.transform.FindChild("Text").GetComponent<Text>().text = name + "のおみやげをゲット！";
-		Sprite[] sprite = Resources.LoadAll<Sprite>("Sprites/omiyage");
-		boxItem.transform.FindChild("Image").GetComponent<Image>().sprite = Array.Find(sprite, sprites => sprites.name.Equals("omiyage_" + getItem));
+		string mapName = SingletonMonoBehaviour<GameData>.Instance.enemy.Values.FirstOrDefault(enemy => enemy.drop_item == getItem).map.name;
+		boxItem.transform.FindChild("Text").GetComponent<Text>().text = mapName + "のおみやげをゲット！";
+		Sprite[] sprites = Resources.LoadAll<Sprite>("Sprites/omiyage");
+		boxItem.transform.FindChild("Image").GetComponent<Image>().sprite = Array.Find(sprites, s => s.name.Equals("omiyage_" + getItem));
 	}
 
 	private void okunoteBox()
 	{
 		boxOkunote.SetActive(true);
-		Sprite[] sprite = Resources.LoadAll<Sprite>("Sprites/card");
-		Transform a = null;
+		Sprite[] sprites = Resources.LoadAll<Sprite>("Sprites/card");
+		Transform images = null;
 		foreach (Transform t in boxOkunote.transform)
 		{
 			if (t.name == "image")
 			{
-				a = t;
+				images = t;
 				break;
 			}
 		}
 		for (int i = 0; i < getOkunote.Count; i++)
 		{
-			a.GetChild(i).gameObject.SetActive(true);
-			a.GetChild(i).GetComponent<Image>().sprite = Array.Find(sprite, sprites => sprites.name.Equals("sp_" + getOkunote[i]));
+			images.GetChild(i).gameObject.SetActive(true);
+			images.GetChild(i).GetComponent<Image>().sprite = Array.Find(sprites, s => s.name.Equals("sp_" + getOkunote[i]));
 		}
 	}
 
@@ -212,7 +212,7 @@ public class BattleResultScript : MonoBehaviour
 
 	private IEnumerator expSlider(Slider expSlider, int olv, int oexp, int gexp)
 	{
-		if (SingletonMonoBehaviour<GameData>.Instance.level.Keys.Any(aaa => aaa == olv + 1))
+		if (SingletonMonoBehaviour<GameData>.Instance.level.Keys.Any(lv => lv == olv + 1))
 		{
 			expSlider.maxValue = SingletonMonoBehaviour<GameData>.Instance.level[olv + 1].need_exp;
 			expSlider.value = oexp;
@@ -234,7 +234,7 @@ public class BattleResultScript : MonoBehaviour
 			{
 				SingletonMonoBehaviour<SoundManager>.Instance.EffectSoundPlay(SoundManager.EffectSound.levelUP);
 				olv += 1;
-				if (SingletonMonoBehaviour<GameData>.Instance.level.Keys.Any(aaa => aaa == olv + 1))
+				if (SingletonMonoBehaviour<GameData>.Instance.level.Keys.Any(lv => lv == olv + 1))
 				{
 					expSlider.maxValue = SingletonMonoBehaviour<GameData>.Instance.level[olv + 1].need_exp;
 					expSlider.value = oexp = 0;
@@ -265,7 +265,7 @@ public class BattleResultScript : MonoBehaviour
 						levelup.SetActive(false);
 					}
 					levelup.SetActive(true);
-					if (SingletonMonoBehaviour<GameData>.Instance.level.Keys.Any(aaa => aaa == SingletonMonoBehaviour<GameData>.Instance.playerLevel + 1))
+					if (SingletonMonoBehaviour<GameData>.Instance.level.Keys.Any(lv => lv == SingletonMonoBehaviour<GameData>.Instance.playerLevel + 1))
 					{
 						expSlider.maxValue = SingletonMonoBehaviour<GameData>.Instance.level[SingletonMonoBehaviour<GameData>.Instance.playerLevel + 1].need_exp;
 						expSlider.value = SingletonMonoBehaviour<GameData>.Instance.playerExp;

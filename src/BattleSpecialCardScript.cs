@@ -163,11 +163,11 @@ public class BattleSpecialCardScript : MonoBehaviour {
 
 			// Owned and unused is white and selectable, owned and used is gray, not owned is
 			// black; the last two ignore clicks.
-			bool getable = GameData.Instance.specialcard [no].IsHas ? true : false;
+			bool owned = GameData.Instance.specialcard [no].IsHas;
 			var col = Color.white;
 
-			if (getable) {
-				if (BattleController.btl.usedSPcard.Any (bbb => bbb == no)) {
+			if (owned) {
+				if (BattleController.btl.usedSPcard.Any (used => used == no)) {
 					IsSelect = false;
 					col = Color.gray;
 				} else {

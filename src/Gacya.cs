@@ -49,13 +49,13 @@ public class Gacya : MonoBehaviour {
 	private void SetScriptSpriteStudioPartsRoot()
 	{
 
-		int n2ObjectCount = this.transform.childCount;
+		int childCount = this.transform.childCount;
 		// スクリプトコンポーネントをプレハブ内部から検索
-		UnityEngine.Transform TransformGet = null;
-		for(int i = 0 ; i < n2ObjectCount && null == this.ssroot ; i++)
+		UnityEngine.Transform child = null;
+		for(int i = 0 ; i < childCount && null == this.ssroot ; i++)
 		{
-			TransformGet = this.transform.GetChild(i);
-			this.ssroot = TransformGet.gameObject.GetComponent<Script_SpriteStudio_PartsRoot>();
+			child = this.transform.GetChild(i);
+			this.ssroot = child.gameObject.GetComponent<Script_SpriteStudio_PartsRoot>();
 		}
 
 		// スクリプトコンポーネントのフック関数を差し替え

@@ -71,15 +71,15 @@ public class GacyaMainScript : MonoBehaviour
     public void setCallBackEnd()
     {
 		
-		MessagePanelScript tmpMPS = pop_box.GetComponent<MessagePanelScript>();
+		MessagePanelScript popup = pop_box.GetComponent<MessagePanelScript>();
 		
-		tmpMPS.Init(false,false,true);
+		popup.Init(false,false,true);
 		
 		SingletonMonoBehaviour<SoundManager>.Instance.SubSoundPlay(SoundManager.EffectSound.rare);
 		
-		tmpMPS.txt.text = this.msg_text;
+		popup.txt.text = this.msg_text;
 		
-		tmpMPS.ok.onClick.AddListener( () =>
+		popup.ok.onClick.AddListener( () =>
         {
         	
         	//再生

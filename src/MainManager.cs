@@ -81,7 +81,7 @@ public class MainManager : SingletonMonoBehaviour<MainManager>
 		OptionPanel.SetActive(false);
 		NewsPanel.SetActive(false);
 		msgPanel.SetActive(false);
-		switchingPanel(1);	//Start Panelから
+		switchingPanel(Define.START__PANEL);	//Start Panelから
 	}
 
 	void objInit()
@@ -132,13 +132,13 @@ public class MainManager : SingletonMonoBehaviour<MainManager>
 	public void switchingPanel(int num)
 	{
 		//BattleのFINISHからメニュー閉じたち用
-		if(num == 2){
+		if(num == Define.MENU___PANEL){
 			MenuPanel.GetComponent<MenuController>().Init();
 			return;
 		}else if(num < 0){
 			num *= -1;
 		}
-		if(SelectedPanel == 1){
+		if(SelectedPanel == Define.START__PANEL){
 			StartCoroutine(setNowLoading(3f));
 		}
 		SelectedPanel = num;
@@ -153,8 +153,8 @@ public class MainManager : SingletonMonoBehaviour<MainManager>
 
 		switch(num)
 		{
-		case 3:
-		case 6:
+		case Define.MAP____PANEL:
+		case Define.BATTLE_PANEL:
 			Application.targetFrameRate = 60;
 			break;
 		default:
@@ -163,7 +163,7 @@ public class MainManager : SingletonMonoBehaviour<MainManager>
 		}
 
 		/*初回のみ*/
-		if(!first_check && num != 1)
+		if(!first_check && num != Define.START__PANEL)
 		{
 			NewsPanel.GetComponent<NewsController>().Init();
 			first_check = true;
@@ -171,32 +171,32 @@ public class MainManager : SingletonMonoBehaviour<MainManager>
 
 		switch(num)
 		{
-		case 2:
-		case 3:
-		case 4:
-		case 5:
-		case 7:
-		case 8:
+		case Define.MENU___PANEL:
+		case Define.MAP____PANEL:
+		case Define.PLAYER_PANEL:
+		case Define.ITEM___PANEL:
+		case Define.SHOP___PANEL:
+		case Define.OPTION_PANEL:
 			MenuPanel.GetComponent<MenuController>().Init();
 			SingletonMonoBehaviour<MainManager>.Instance.resetUserStatus();
 			SingletonMonoBehaviour<SoundManager>.Instance.PlaySingle(normalSound);
 			break;
-		case 6:
+		case Define.BATTLE_PANEL:
 		default:
 			MenuPanel.SetActive(false);
-			if(num != 1)SingletonMonoBehaviour<SoundManager>.Instance.PlaySingle(battleSound);
+			if(num != Define.START__PANEL)SingletonMonoBehaviour<SoundManager>.Instance.PlaySingle(battleSound);
 			break;
 		}
 
 		switch(num)
 		{
-		case 3: break;
-		case 6: break;
+		case Define.MAP____PANEL: break;
+		case Define.BATTLE_PANEL: break;
 		default: selectMapId = 0; break;
 		}
 
 		//===スタート
-		if(num == 1)
+		if(num == Define.START__PANEL)
 		{
 			StartPanel.GetComponent<StartController>().Init();
 		}else{
@@ -204,7 +204,7 @@ public class MainManager : SingletonMonoBehaviour<MainManager>
 		}
 
 		//===おみやげ
-		if(num == 5)
+		if(num == Define.ITEM___PANEL)
 		{
 			ItemInfoPanel.GetComponent<ItemInfoController>().Init();
 		}else{
@@ -212,7 +212,7 @@ public class MainManager : SingletonMonoBehaviour<MainManager>
 		}
 
 		//===パーティー
-		if(num == 4)
+		if(num == Define.PLAYER_PANEL)
 		{
 			PlayerInfoPanel.GetComponent<PlayerController>().Init();
 		}else{
@@ -220,7 +220,7 @@ public class MainManager : SingletonMonoBehaviour<MainManager>
 		}
 
 		//===商店
-		if(num == 7)
+		if(num == Define.SHOP___PANEL)
 		{
 			ShopPanel.GetComponent<ShopController>().Init();
 		}else{
@@ -228,7 +228,7 @@ public class MainManager : SingletonMonoBehaviour<MainManager>
 		}
 
 		//===設定
-		if(num == 8)
+		if(num == Define.OPTION_PANEL)
 		{
 			OptionPanel.GetComponent<OptionController>().Init();
 		}else{
@@ -236,7 +236,7 @@ public class MainManager : SingletonMonoBehaviour<MainManager>
 		}
 
 		//===マップ画面
-		if(num == 3)
+		if(num == Define.MAP____PANEL)
 		{
 			MapPanel.SetActive(true);
 			MapPanel.GetComponent<MapController>().Init();
@@ -245,7 +245,7 @@ public class MainManager : SingletonMonoBehaviour<MainManager>
 		}
 
 		//===戦闘画面
-		if(num == 6)
+		if(num == Define.BATTLE_PANEL)
 		{
 			BattalePanel.SetActive(true);
 			BattalePanel.GetComponent<BattleController>().Init();
@@ -269,7 +269,7 @@ public class MainManager : SingletonMonoBehaviour<MainManager>
 			//メニューが開いている場合
 			if(MenuPanel.activeSelf)
 			{
-				SingletonMonoBehaviour<MainManager>.Instance.switchingPanel(2);	//メニュー画面
+				SingletonMonoBehaviour<MainManager>.Instance.switchingPanel(Define.MENU___PANEL);	//メニュー画面
 			}
 		}
 	}
