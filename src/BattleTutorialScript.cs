@@ -64,7 +64,7 @@ public class BattleTutorialScript : MonoBehaviour {
 
 		btl_tutorial = this;
 
-		get_Pattern = createOpeningPattern ();
+		patterns = createOpeningPattern ();
 		// currentNo is 0 here, so this call shows step 1 at once.
 		OnClickTouch();
 
@@ -96,7 +96,7 @@ public class BattleTutorialScript : MonoBehaviour {
 	}
 
 	public void allDeActive() {
-		var pattern = get_Pattern [currentNo];
+		var pattern = patterns [currentNo];
 		gameobjectExtensions.SetActiveEx (pattern.arrow, false);
 		gameobjectExtensions.SetActiveEx (pattern.back, false);
 		gameobjectExtensions.SetActiveEx (pattern.msgBox.gameObject, false);
@@ -113,7 +113,7 @@ public class BattleTutorialScript : MonoBehaviour {
 		SetAction pattern;
 		// currentNo 0 means no step is on screen yet, because keys start at 1.
 		if (0 < currentNo) {
-			pattern = get_Pattern [currentNo];
+			pattern = patterns [currentNo];
 
 			gameobjectExtensions.SetActiveEx (pattern.back, false);
 			gameobjectExtensions.SetActiveEx (pattern.arrow, false);
@@ -126,12 +126,12 @@ public class BattleTutorialScript : MonoBehaviour {
 		currentNo++;
 		// Keys run 1..Count. With 9 steps, the touch that raises currentNo to 10 ends the
 		// tutorial.
-		if (get_Pattern.Count < currentNo) {
+		if (patterns.Count < currentNo) {
 			end_tutorial();
 			return;
 		}
 
-		pattern = get_Pattern [currentNo];
+		pattern = patterns [currentNo];
 		gameobjectExtensions.SetActiveEx (pattern.back, true);
 		gameobjectExtensions.SetActiveEx (pattern.arrow, true);
 
@@ -157,7 +157,7 @@ public class BattleTutorialScript : MonoBehaviour {
 
 	}
 
-	Dictionary<int, SetAction> get_Pattern;
+	Dictionary<int, SetAction> patterns;
 
 	Dictionary<int, SetAction> createOpeningPattern () {
 
@@ -184,7 +184,7 @@ public class BattleTutorialScript : MonoBehaviour {
 
 		set_action.Add (new SetAction () {no = a++, back = back0_all, msgBox = MsgArea_Top,  txt = "敵キャラのHPが0になるかプレイヤーのHPが0になればバトル終了です。", show_next_value = 1});
 
-		return set_action.ToDictionary (aaa => aaa.no);
+		return set_action.ToDictionary (action => action.no);
 	}
 
 	/// <summary>

@@ -104,7 +104,7 @@ public class ItemInfoController : MonoBehaviour
 			}
 		}
 
-		int result=0;
+		int ownedCount=0;
 		/*3..spclCard*/
 		reward_obj_2.SetActive(AreaGrp[selectedAreaIdx].reward.Length > 1);
 		for(int i=0; i < AreaGrp[selectedAreaIdx].reward.Length; i++)
@@ -116,11 +116,11 @@ public class ItemInfoController : MonoBehaviour
 			if(SingletonMonoBehaviour<GameData>.Instance.specialcard[index].IsHas)
 			{
 				reward_buffer.GetComponentInChildren<Image>().sprite = System.Array.Find(card_sprite, (sprite) => sprite.name.Equals("sp_"+index));
-				result++;
+				ownedCount++;
 			}else{
 				// An unowned card shows a placeholder sprite chosen by its slot.
-				string tmp_s = (i == 0) ? "sp_11" : "sp_12";
-				reward_buffer.GetComponentInChildren<Image>().sprite = System.Array.Find(card_sprite, (sprite) => sprite.name.Equals(tmp_s));
+				string placeholderName = (i == 0) ? "sp_11" : "sp_12";
+				reward_buffer.GetComponentInChildren<Image>().sprite = System.Array.Find(card_sprite, (sprite) => sprite.name.Equals(placeholderName));
 			}
 		}
 
@@ -128,7 +128,7 @@ public class ItemInfoController : MonoBehaviour
 		string msg = string.Empty;
 		// The area is complete only when every reward card is owned, so an area with no rewards
 		// also counts as complete.
-		if(AreaGrp[selectedAreaIdx].reward.Length == result){
+		if(AreaGrp[selectedAreaIdx].reward.Length == ownedCount){
 			msg = "祝・コンプリート！";
 		}else{
 			msg = "リストを埋めると\n奥の手カードを\n一枚ゲット！";
@@ -153,13 +153,13 @@ public class ItemInfoController : MonoBehaviour
 		// Only fields of the stored objects change, so enumerating the dictionary stays valid.
 		foreach(var item in AreaGrp)
 		{
-			AreaGrp[item.Key].maps = SingletonMonoBehaviour<GameData>.Instance.map.Where(aaa => aaa.Value.area_grp == item.Key)
-				.Select(aaa => aaa.Key).ToArray();
+			AreaGrp[item.Key].maps = SingletonMonoBehaviour<GameData>.Instance.map.Where(m => m.Value.area_grp == item.Key)
+				.Select(m => m.Key).ToArray();
 		}
 		// A card is listed under every area that matches any of its three reward groups.
 		foreach(var item in AreaGrp)
 		{
-			AreaGrp[item.Key].reward = SingletonMonoBehaviour<GameData>.Instance.specialcard.Where(aaa =>(aaa.Value.rewa_grp1 == item.Key) || (aaa.Value.rewa_grp2 == item.Key) || (aaa.Value.rewa_grp3 == item.Key)).Select(aaa => aaa.Key).ToArray();
+			AreaGrp[item.Key].reward = SingletonMonoBehaviour<GameData>.Instance.specialcard.Where(card =>(card.Value.rewa_grp1 == item.Key) || (card.Value.rewa_grp2 == item.Key) || (card.Value.rewa_grp3 == item.Key)).Select(card => card.Key).ToArray();
 		}
 	}
 }

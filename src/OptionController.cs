@@ -79,7 +79,7 @@ public class OptionController : MonoBehaviour
 
 	#region メール送信
 	void OpenMailer(){
-		string rec = "きぐるみ奪還計画";
+		string subject = "きぐるみ奪還計画";
 		string modelname = SystemInfo.deviceModel;
 
 		string dataToEmail = NEW_LINE_STRING + NEW_LINE_STRING + CAUTION_STATEMENT
@@ -87,8 +87,7 @@ public class OptionController : MonoBehaviour
 		dataToEmail = dataToEmail + "Device   : "
 			+ modelname + NEW_LINE_STRING;
 
-		string test = dataToEmail;
-		dataToEmail = test + "User     : "
+		dataToEmail = dataToEmail + "User     : "
 			+ SingletonMonoBehaviour<GameData>.Instance.userid 
 			+ NEW_LINE_STRING;
 
@@ -103,10 +102,10 @@ public class OptionController : MonoBehaviour
 			+ NEW_LINE_STRING;
 
 		dataToEmail = System.Uri.EscapeDataString(dataToEmail);
-		rec = System.Uri.EscapeDataString(rec);
+		subject = System.Uri.EscapeDataString(subject);
 
 		Application.OpenURL("mailto:support@support-desk.example"
-			+ "?subject=" + rec + "&body=" + dataToEmail);
+			+ "?subject=" + subject + "&body=" + dataToEmail);
 	}
 
 	#endregion

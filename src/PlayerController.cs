@@ -68,7 +68,7 @@ public class PlayerController : MonoBehaviour {
 		// 初回起動
 		if (MainManager.Instance.getPrefsInt("FIRST_POP_HISSATSU") == 0)
 		{
-			MessagePanelScript sc = MainManager.Instance.scrMsgP().GetComponent<MessagePanelScript>();
+			MessagePanelScript sc = MainManager.Instance.scrMsgP();
 			sc.Init(false, false, true);
 			sc.txt.text = "敵キャラを倒すと手に入る「おひねり」集めて必殺技を強化しよう！";
 			MainManager.Instance.setPrefsIntOne("FIRST_POP_HISSATSU");
@@ -93,7 +93,7 @@ public class PlayerController : MonoBehaviour {
 			GameObject.Destroy(n.gameObject);
 		}
 
-        GameData.SpecialAttack ll = null;		//最初に表示する必殺技
+        GameData.SpecialAttack firstAttack = null;		//最初に表示する必殺技
 
 
         // 選手id で GameData/player/sp の　使用に基づいて必殺技の情報をもたせる
@@ -105,10 +105,10 @@ public class PlayerController : MonoBehaviour {
 			}
 
 			//リストのアイテムオブジェクト作成 必殺技1種につき1オブジェクトつくる
-			GameObject no = MainManager.Instance.InstantiateGameObject(Resources.Load("Prefabs/SpecialAttackNode") as GameObject, listCo.transform);
+			GameObject nodeObj = MainManager.Instance.InstantiateGameObject(Resources.Load("Prefabs/SpecialAttackNode") as GameObject, listCo.transform);
 
 			//リストのアイテムオブジェクトの内容を変える。キャラリスト内から読み込むスプライト指定
-			foreach (Transform trans in no.transform)
+			foreach (Transform trans in nodeObj.transform)
 			{
 				switch (trans.name)
 				{
@@ -132,7 +132,7 @@ public class PlayerController : MonoBehaviour {
 			NodeData node = new NodeData();
 			node.setting(s.id);
 
-			no.GetComponent<Button>().onClick.AddListener(() =>
+			nodeObj.GetComponent<Button>().onClick.AddListener(() =>
 			{
 				SoundManager.Instance.EffectSoundPlay(SoundManager.EffectSound.other);
 				node.selected(this.gameObject);
@@ -141,19 +141,19 @@ public class PlayerController : MonoBehaviour {
 					n.GetComponent<Image>().color = Color.white;
 				}
 
-				no.GetComponent<Image>().color = Color.red;
+				nodeObj.GetComponent<Image>().color = Color.red;
 			});
 
-			if (ll == null)
+			if (firstAttack == null)
 			{
-				ll = s;
+				firstAttack = s;
 
-				no.GetComponent<Image>().color = Color.red;
+				nodeObj.GetComponent<Image>().color = Color.red;
 			}
 		}
 
 		// 初期表示は一番左の必殺技情報を表示
-		this.viewInfoImage(ll.id);
+		this.viewInfoImage(firstAttack.id);
 	}
 
 	// 選手の必殺技情報のセッティングリストクリックでキック/レベルアップボタンの消費おひねりと必殺技の画像をセット
@@ -162,10 +162,10 @@ public class PlayerController : MonoBehaviour {
 		GameData.SpecialAttack sp = GameData.Instance.player[this.selectedPlayer.id].sp[num];//押された選手の必殺技を格納
 		this.selectedAttackIdx = sp.id;
 		this.selectedPlayerIdx = sp.actor;
-		GameData.SpecialAttackLevel lv = (from aaa in GameData.Instance.splevel.Values
-										  where aaa.type == sp.type
-										  where aaa.level == sp.level
-										  select aaa).FirstOrDefault();
+		GameData.SpecialAttackLevel lv = (from splv in GameData.Instance.splevel.Values
+										  where splv.type == sp.type
+										  where splv.level == sp.level
+										  select splv).FirstOrDefault();
 		if (lv == null)
 		{
 			return;
@@ -192,7 +192,7 @@ public class PlayerController : MonoBehaviour {
 		GameData.SpecialAttack sp = GameData.Instance.player[this.selectedPlayer.id].sp[this.selectedAttackIdx];
 
 		//GameDataのメンバー変数spプロパティにおいて、splevelのtypeメソッドがspメソッドと一致する　={現在のspインスタンスの一致するもののみをのみをもつSpecialAttackクラスの中身ひとまとめをインスタンス化){
-		GameData.SpecialAttackLevel lv = (from aaa in GameData.Instance.splevel.Values where aaa.type == sp.type where aaa.level == sp.level select aaa).FirstOrDefault();
+		GameData.SpecialAttackLevel lv = (from splv in GameData.Instance.splevel.Values where splv.type == sp.type where splv.level == sp.level select splv).FirstOrDefault();
 		if (lv == null)
 		{
 			return;
@@ -201,7 +201,7 @@ public class PlayerController : MonoBehaviour {
 
 		if (lv.nextMoney > GameData.Instance.updateReturnGameMoney())
 		{
-			var scr = MainManager.Instance.scrMsgP().gameObject.GetComponent<MessagePanelScript>();
+			var scr = MainManager.Instance.scrMsgP();
 			scr.Init(false, false, true);
 			scr.txt.text = "おひねりが不足しています";
 			return;
@@ -209,7 +209,7 @@ public class PlayerController : MonoBehaviour {
 		// 必殺技おひねり値が０以下ならさらにレベルアップしない旨を表示する
 		if (lv.nextMoney <= 0)
 		{
-			var scr = MainManager.Instance.scrMsgP().gameObject.GetComponent<MessagePanelScript>();
+			var scr = MainManager.Instance.scrMsgP();
 			scr.Init(false, false, true);
 			scr.txt.text = "最大のため、これ以上レベルを上げることはできません";
 			return;
