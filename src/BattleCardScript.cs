@@ -176,7 +176,7 @@ public class BattleCardScript : MonoBehaviour
                     {
                         return;
                     }
-                    var msg = MainManager.Instance.scrMsgP().GetComponent<MessagePanelScript>();
+                    var msg = MainManager.Instance.scrMsgP();
                     msg.Init(true, true, false);
                     var hissatu = SingletonMonoBehaviour<GameData>.Instance.playerHissatsuAll[spIdx].name;
                     msg.txt.text = "必殺技「" + hissatu + "」を取り消します。よろしいですか？";

@@ -408,13 +408,11 @@ public class BattleController : MonoBehaviour {
 	}
 	private Actor FlgInit(Actor act){
 		act.AnimeFinishFlg = false;
-		test = 0;
 		turnDelay = 0;
 		return act;
 	}
 	
 	private float turnDelay;
-	private int test;
 	private Actor ActionActor;
 	
 	private IEnumerator turnBattleProc(List<GameObject> ply,List<GameObject> ene) {

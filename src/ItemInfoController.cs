@@ -59,7 +59,7 @@ public class ItemInfoController : MonoBehaviour
 		switchingArea();
 
 		if(SingletonMonoBehaviour<MainManager>.Instance.getPrefsInt("FIRST_POP_OMIYAGE") == 0){/*一度しか呼ばないよ*/
-			MessagePanelScript scr = SingletonMonoBehaviour<MainManager>.Instance.scrMsgP().GetComponent<MessagePanelScript>();
+			MessagePanelScript scr = SingletonMonoBehaviour<MainManager>.Instance.scrMsgP();
 			scr.Init(false,false,true);
 			scr.txt.text = "敵キャラを倒すと手に入る「おみやげ」集めて奥の手カードをゲットしよう！";
 			SingletonMonoBehaviour<MainManager>.Instance.setPrefsIntOne("FIRST_POP_OMIYAGE");

@@ -66,7 +66,7 @@ public class NewsController : MonoBehaviour
 				newsText.text = (string)response ["txt"];
 			}
 		} else if (SingletonMonoBehaviour<MainManager>.Instance.SelectedPanel == Define.OPTION_PANEL) {
-			MessagePanelScript msg = SingletonMonoBehaviour<MainManager>.Instance.scrMsgP ().GetComponent<MessagePanelScript> ();
+			MessagePanelScript msg = SingletonMonoBehaviour<MainManager>.Instance.scrMsgP ();
 			msg.Init (false, false, true);
 			msg.txt.text = "表示できるお知らせはありません";
 			msg.ok.onClick.AddListener (() => {

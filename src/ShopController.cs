@@ -107,7 +107,7 @@ public class ShopController : MonoBehaviour
 
 		if (MainManager.Instance.getPrefsInt("FIRST_POP_SHOP") == 0)
 		{
-			MessagePanelScript sc = MainManager.Instance.scrMsgP().GetComponent<MessagePanelScript>();
+			MessagePanelScript sc = MainManager.Instance.scrMsgP();
 			sc.Init(false, false, true);
 			sc.txt.text = "必殺ガチャで新しい必殺技を入手しよう！\nガチャにはゆるたまが必要です";
 			MainManager.Instance.setPrefsIntOne("FIRST_POP_SHOP");

@@ -78,7 +78,7 @@ public class StartController : MonoBehaviour {
 		
 		// バリデーションエラーならメッセージパネルを出す
 		if(!isValid){
-			MessagePanelScript msg = MainManager.Instance.scrMsgP().GetComponent<MessagePanelScript>();
+			MessagePanelScript msg = MainManager.Instance.scrMsgP();
 			msg.Init(false,false,true);
 			msg.txt.text = "有効な名前を入力してください";
 			msg.ok.onClick.AddListener(()=>{msg.OnClickOkeyBtn();});
